@@ -10,7 +10,6 @@ using System.Management.Automation;
 using System.ComponentModel;
 using System.Management.Automation.Runspaces;
 using System.Globalization;
-using almeLiaLib;
 
 
 

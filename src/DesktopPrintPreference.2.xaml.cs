@@ -17,7 +17,6 @@ using System.Security.AccessControl;
 using System.Windows.Interop;
 using System.Management.Automation;
 using PrinterExtensionDesktop;
-using IXVEVO.PrinterExtension.TestPage;
 using System.Drawing.Printing;
 using System.Drawing;
 using System.Xml.XPath;
@@ -50,9 +49,6 @@ namespace PrinterExtensionDesktop
 
             else
             {
-                // The handler stays detached while the item is removed. Otherwise RemoveAt would
-                // fire SelectionChanged and restore settings mid-delete.
-                listPrintingShortcuts.SelectionChanged -= listPrintingShortcuts_SelectionChanged;
                 XElement valueOfSelectedShortcut = ((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag as XElement;
                 //Only User created shortcuts are editable.
                 if (valueOfSelectedShortcut != null && valueOfSelectedShortcut.Attribute("type").Value != "custom")
@@ -62,6 +58,9 @@ namespace PrinterExtensionDesktop
 
                 if (valueOfSelectedShortcut != null)
                 {
+                    // The handler stays detached while the item is removed. Otherwise RemoveAt would
+                    // fire SelectionChanged and restore settings mid-delete.
+                    listPrintingShortcuts.SelectionChanged -= listPrintingShortcuts_SelectionChanged;
                     //Find the shortcut which has to be deleted and remove it.
                     string filename = valueOfSelectedShortcut.Attribute("name").Value;
                     // The query is lazy and is evaluated by Remove. Every Shortcut element whose
@@ -548,7 +547,7 @@ namespace PrinterExtensionDesktop
 
             if (documentSNUp != null)
             {
-                String strDefaultDisplayName = getQName((documentSNUp.SelectedOption).DisplayName, documentSNUp.SelectedOption.XmlNamespace);
+                String strDefaultDisplayName = documentSNUp.SelectedOption.DisplayName;
                 cboSCDocumentNUp.Items.Clear();
                 foreach (XElement xlOption in this.xlDcoumentNup)
                 {

@@ -54,8 +54,8 @@ namespace PrinterExtensionDesktop
             });
             if (null != f)
             {
-                // Whether option 0 is named "Standard" or "Reverse", the checkbox picks option 1
-                // when checked and option 0 otherwise. Any other first name leaves the feature
+                // The checkbox picks the "Reverse" option when checked and the "Standard" one
+                // otherwise, whichever comes first. Any other first name leaves the feature
                 // unchanged.
                 if (f.Options[0].Name == "Standard")
                 {
@@ -63,7 +63,7 @@ namespace PrinterExtensionDesktop
                 }
                 else if (f.Options[0].Name == "Reverse")
                 {
-                    f.SelectedOption = f.Options[chkReverse.IsChecked == true ? 1 : 0];
+                    f.SelectedOption = f.Options[chkReverse.IsChecked == true ? 0 : 1];
                 }
             }
 
@@ -367,11 +367,17 @@ namespace PrinterExtensionDesktop
             try
             {
                 DuplexUnit = ipp.GetString("Config:DuplexUnit");
-                tintTesting = ipp.GetString("Config:TintTesting");
             }
             catch
             {
                 DuplexUnit = "Installed";
+            }
+            try
+            {
+                tintTesting = ipp.GetString("Config:TintTesting");
+            }
+            catch
+            {
             }
             if (xePageDuplex != null)
             {

@@ -12,17 +12,9 @@ using System.Resources;
 using IXVEVO.PrinterExtension.Helpers;
 using Microsoft.Win32;
 using IXVEVO.PrinterExtension.Types;
-using HP.UnifiedFramework.Types;
 using System.Xml.Linq;
-using IXVEVO.PrinterExtension.Framework;
-using HP.UnifiedFramework.Plugins;
-using HP.UnifiedFramework.Types.UIAssets;
-using SystemExtendedMethod = HP.ScanFramework.Extensions.SystemExtendedMethod;
-using HP.ScanFramework.Extensions;
 using System.Security.Principal;
 using System.Windows.Media.Media3D;
-using IXVEVO.PrinterExtension.Framework.MexXmlSchema.PrintCapabilities;
-using HP.ScanFramework;
 using System.Windows.Threading;
 
 namespace PrinterExtensionDesktop

@@ -13,14 +13,9 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using System.Management.Automation;
 
-using PrintExtension.Toolkit.Preview.PrintSchema;
 using IXVEVO.PrinterExtension;
 using IXVEVO.PrinterExtension.Types;
-using IXVEVO.PrinterExtension.Diagnostics;
 using IXVEVO.PrinterExtension.Helpers;
-using PrinterExtensionDesktop.Controls;
-using HP.Transformer;
-using Emf2PlusParser;
 using System.Security.Cryptography;
 
 

@@ -742,8 +742,21 @@ namespace PrinterExtensionDesktop
             }
         }
 
+        /// <summary>
+        /// Shows the description of the job-storage mode that is checked.
+        /// </summary>
         private void Display_JobStorage_Description()
         {
+            if (rdoJobStorageProof.IsChecked == true)
+                txtJobStorageDescription.Text = IDS_JOBR_PROOF_String;
+            else if (rdoJobStoragePersonal.IsChecked == true)
+                txtJobStorageDescription.Text = IDS_JOBSTORAGE_PERSOANL_PRIVATE_NONE_String;
+            else if (rdoJobQuickCopy.IsChecked == true)
+                txtJobStorageDescription.Text = IDS_JOBR_QUICK_COPY_String;
+            else if (rdoStoredJob.IsChecked == true)
+                txtJobStorageDescription.Text = IDS_JOBR_STORED_String;
+            else
+                txtJobStorageDescription.Text = IDS_JOBR_OFF_String;
         }
 
         public void InitJobStorageUserName()

@@ -12,8 +12,6 @@ using System.Xml.Linq;
 using System.Collections;
 using IXVEVO.PrinterExtension;
 using IXVEVO.PrinterExtension.Types;
-using IXVEVO.PrinterExtension.PowerShell;
-using IXVEVO.MDS.Globals;
 
 
 namespace PrinterExtensionDesktop

@@ -17,7 +17,6 @@ using System.Xml.Linq;
 using System.IO;
 using System.Management.Automation.Runspaces;
 
-using almeLiaLib;
 
 namespace PrinterExtensionDesktop
 {
@@ -675,10 +674,11 @@ namespace PrinterExtensionDesktop
                     // PowerShell argument value.
                     string escapedticket = xlTicket.ToString().Replace("\"", "&quot;");
                     command.Parameters.Add("Value", escapedticket);
-                    Pipeline pipeline = runspace.CreatePipeline();
-                    pipeline.Commands.Add(command);
+                    System.Management.Automation.PowerShell pipeline = System.Management.Automation.PowerShell.Create();
+                    pipeline.Runspace = runspace;
+                    pipeline.Commands.AddCommand(command);
                     // Out-String collects the pipeline output; the result itself is not used.
-                    pipeline.Commands.Add("Out-String");
+                    pipeline.Commands.AddCommand("Out-String");
                     pipeline.Invoke();
                 }
                 finally
@@ -707,9 +707,10 @@ namespace PrinterExtensionDesktop
                 command.Parameters.Add("PrinterName", PrinterQueue.Name);
                 command.Parameters.Add("PropertyName", "Shortcuts");
                 command.Parameters.Add("Value", custsettings.ToString());
-                Pipeline pipeline = runspace2.CreatePipeline();
-                pipeline.Commands.Add(command);
-                pipeline.Commands.Add("Out-String");
+                System.Management.Automation.PowerShell pipeline = System.Management.Automation.PowerShell.Create();
+                pipeline.Runspace = runspace2;
+                pipeline.Commands.AddCommand(command);
+                pipeline.Commands.AddCommand("Out-String");
                 pipeline.Invoke();
             }
             finally
@@ -953,7 +954,7 @@ namespace PrinterExtensionDesktop
                     if (bDisplayNameExist)
                     {
                         // The handler is removed so removing and inserting items does not apply
-                        // settings partway through; it is reattached after the add.
+                        // settings partway through; the save's completion reattaches it.
                         listPrintingShortcuts.SelectionChanged -= new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
 
                         for (int i = 0; i < listPrintingShortcuts.Items.Count; i++)
@@ -995,7 +996,6 @@ namespace PrinterExtensionDesktop
 
 
                         index = AddNewPrintingShortcut(newSettingsName);
-                        listPrintingShortcuts.SelectionChanged += new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
                         listPrintingShortcuts.SelectedIndex = index;
                     }
                     else
@@ -1003,7 +1003,6 @@ namespace PrinterExtensionDesktop
                         listPrintingShortcuts.SelectionChanged -= new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
 
                         index = AddNewPrintingShortcut(newSettingsName);
-                        listPrintingShortcuts.SelectionChanged += new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
                         listPrintingShortcuts.SelectedIndex = index;
                     }
                 }
@@ -1035,9 +1034,10 @@ namespace PrinterExtensionDesktop
                 command.Parameters.Add("PrinterName", PrinterQueue.Name);
                 command.Parameters.Add("PropertyName", Shortcutname);
                 command.Parameters.Add("Value", " ");
-                Pipeline pipeline = runspace.CreatePipeline();
-                pipeline.Commands.Add(command);
-                pipeline.Commands.Add("Out-String");
+                System.Management.Automation.PowerShell pipeline = System.Management.Automation.PowerShell.Create();
+                pipeline.Runspace = runspace;
+                pipeline.Commands.AddCommand(command);
+                pipeline.Commands.AddCommand("Out-String");
                 pipeline.Invoke();
             }
             finally

@@ -1,4 +1,3 @@
-using Print.Driver.UI.Native;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,7 +14,6 @@ using System.Xml.Linq;
 using IXVEVO.PrinterExtension;
 using IXVEVO.PrinterExtension.Helpers;
 using IXVEVO.PrinterExtension.Types;
-using PrinterExtensionDesktop.PresetsServices;
 using System.Management.Automation;
 using System.Windows.Markup;
 using Microsoft.Win32;
@@ -262,20 +260,70 @@ namespace PrinterExtensionDesktop
 		}
 		#endregion
 		#region Paper Size
+		/// <summary>
+		/// Opens the dialog of the selected cover or insert; its OK stores the choice, and the list
+		/// marks are refreshed afterwards.
+		/// </summary>
 		private void btnSetSpecialPages_Click(object sender, RoutedEventArgs e)
 		{
+			ListBoxItem item = listSpecialPages.SelectedItem as ListBoxItem;
+			if (item == null)
+				return;
+			Window dialog;
+			switch ((string)item.Tag)
+			{
+				case "DocumentCoverFront": dialog = new FrontCover(); break;
+				case "DocumentCoverBack": dialog = new BackCover(); break;
+				case "DocumentBlankSheetException1": dialog = new InsertEmpty(); break;
+				default: dialog = new InsertPrint(); break;
+			}
+			dialog.Owner = this;
+			dialog.ShowDialog();
+			mark_unmark_listSpecialPages();
 		}
 
+		/// <summary>
+		/// Lists the covers and inserts the printer offers, captioned as their dialogs are.
+		/// </summary>
 		private void InitlistSpecialPages()
 		{
+			string[,] specialPages = { { "DocumentCoverFront", "IDS_FRONT_DOVER" }, { "DocumentCoverBack", "IDS_BACK_COVER" },
+				{ "DocumentBlankSheetException1", "IDS_INSERT_BLANK_OR_PRINTED_SHEETS" }, { "DocumentMediaException1", "IDS_PRINT_PAGES_ON_DIFFERENT_PAPER" } };
+			for (int i = 0; i < specialPages.GetLength(0); i++)
+			{
+				string featureName = specialPages[i, 0];
+				if (xlCaps.Elements(psf + "Feature").Any(node => node.Attribute("name").Value == getQName(featureName, hp)))
+					listSpecialPages.Items.Add(new ListBoxItem() { Tag = featureName, Content = GPDStrings.LoadString(false, specialPages[i, 1]) });
+			}
+			btnSetSpecialPages.IsEnabled = false;
 		}
 
+		/// <summary>
+		/// A cover is set when its option is not NoCover, an insert when it has pages; set entries
+		/// are shown bold.
+		/// </summary>
 		public void mark_unmark_listSpecialPages()
 		{
+			foreach (ListBoxItem item in listSpecialPages.Items)
+			{
+				string featureName = (string)item.Tag;
+				bool isSet;
+				if (featureName == "DocumentBlankSheetException1")
+					isSet = InsertEmptyPagesList != "";
+				else if (featureName == "DocumentMediaException1")
+					isSet = InsertPrintPagesList != "";
+				else
+				{
+					PrintSchemaFeatureHelper cover = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == featureName);
+					isSet = cover != null && cover.SelectedOption != null && cover.SelectedOption.Name != "NoCover";
+				}
+				item.FontWeight = isSet ? FontWeights.Bold : FontWeights.Normal;
+			}
 		}
 		
 		private void listSpecialPages_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
+			btnSetSpecialPages.IsEnabled = listSpecialPages.SelectedItem != null;
 		}
 
 		#endregion

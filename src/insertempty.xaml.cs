@@ -150,7 +150,7 @@ namespace PrinterExtensionDesktop
                 // index is out of range and falls into the catch.
                 if (InsertsMediaType == "") cboInsertEmptyMediaType.SelectedIndex = 0;
             }
-            catch { cboInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; cboInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; }
+            catch { cboInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; lblInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; }
 
 
             List<XElement> optionListSR = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp)).Elements(owner.psf + "Option").ToList();

@@ -1,0 +1,7 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrintSchemaDisplayableElement : IPrintSchemaElement
+	{
+		string DisplayName { get; }
+	}
+}

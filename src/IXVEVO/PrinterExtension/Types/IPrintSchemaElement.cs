@@ -1,0 +1,8 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrintSchemaElement
+	{
+		string Name { get; }
+		string XmlNamespace { get; }
+	}
+}

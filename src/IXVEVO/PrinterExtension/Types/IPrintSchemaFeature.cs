@@ -1,0 +1,7 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrintSchemaFeature : IPrintSchemaDisplayableElement
+	{
+		IPrintSchemaOption SelectedOption { set; }
+	}
+}

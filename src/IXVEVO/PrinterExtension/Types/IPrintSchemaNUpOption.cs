@@ -1,0 +1,7 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrintSchemaNUpOption : IPrintSchemaOption
+	{
+		uint PagesPerSheet { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrintSchemaOption : IPrintSchemaDisplayableElement
+	{
+		bool Selected { get; }
+		PrintSchemaConstrainedSetting Constrained { get; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace IXVEVO.PrinterExtension.Types
+{
+	public interface IPrinterQueue
+	{
+		string Name { get; }
+		IPrinterPropertyBag GetProperties();
+	}
+}
