@@ -145,7 +145,8 @@ namespace PrinterExtensionDesktop
             {
                 PrintSchemaFeatureHelper feature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == featureCombo.Item2);
                 if (feature != null)
-                    foreach (IPrintSchemaOption option in feature.Options)
+                    // The custom size (last, so indexes stay aligned) has no size to preview.
+                    foreach (IPrintSchemaOption option in feature.Options.Where(node => node.Name != "CustomMediaSize"))
                         featureCombo.Item1.Items.Add(new ComboBoxItem() { Tag = option.Name, Content = option.DisplayName });
             }
             customSizeSupport();
@@ -163,6 +164,9 @@ namespace PrinterExtensionDesktop
                 if (feature != null)
                     featureCombo.Item1.SelectedIndex = feature.Options.IndexOf(feature.SelectedOption);
             }
+            // Read by InitBinding/InitDuplex; CollectSettings maps [0] portrait, [1] landscape.
+            PrintSchemaFeatureHelper orientation = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageOrientation");
+            (orientation != null && orientation.Options.IndexOf(orientation.SelectedOption) == 1 ? rdoLandscape : rdoPortrait).IsChecked = true;
 
             InitNUp();
             InitBinding();

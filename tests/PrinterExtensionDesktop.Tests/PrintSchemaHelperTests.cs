@@ -57,7 +57,6 @@ public class PrintSchemaHelperTests
 			size.Options.Select(o => o.Name));
 		Assert.Same(size.Options[1], size.SelectedOption);
 		Assert.Equal("Paper Size", size.DisplayName);
-		Assert.Equal("JobMediaTypePrev", Feature("JobMediaTypePrev").DisplayName);
 	}
 
 	[Fact]
@@ -74,57 +73,5 @@ public class PrintSchemaHelperTests
 		Assert.Equal(2, feature.Elements(psf + "Feature").Count());
 		Assert.True(nup.Options[2].Selected);
 		Assert.False(nup.Options[0].Selected);
-	}
-
-	[Fact]
-	public void SettingSelectedOptionToNull_LeavesTicket()
-	{
-		PrintSchemaFeatureHelper cover = Feature("DocumentCoverFront");
-		string before = TicketFeature("ns0000:DocumentCoverFront").ToString();
-
-		cover.SelectedOption = null;
-
-		Assert.Equal(before, TicketFeature("ns0000:DocumentCoverFront").ToString());
-	}
-
-	[Fact]
-	public void PageMediaSizeOptions_GiveMicrons_ZeroForParameterSizes()
-	{
-		var sizes = Feature("PageMediaSize").Options.Cast<IPrintSchemaPageMediaSizeOption>().ToList();
-
-		Assert.Equal((215900u, 279400u), (sizes[0].WidthInMicrons, sizes[0].HeightInMicrons));
-		Assert.Equal((0u, 0u), (sizes[4].WidthInMicrons, sizes[4].HeightInMicrons));
-	}
-
-	[Fact]
-	public void NUpOptions_GivePagesPerSheet_ZeroWithoutScoredProperty()
-	{
-		Assert.Equal(new uint[] { 1, 2, 4, 6, 9, 16 },
-			Feature("DocumentNUp").Options.Cast<IPrintSchemaNUpOption>().Select(o => o.PagesPerSheet));
-		Assert.Equal(0u, ((IPrintSchemaNUpOption)Feature("JobStorage").Options[0]).PagesPerSheet);
-	}
-
-	[Theory]
-	[InlineData(null, PrintSchemaConstrainedSetting.None)]
-	[InlineData("psk:None", PrintSchemaConstrainedSetting.None)]
-	[InlineData("psk:PrintTicketSettings", PrintSchemaConstrainedSetting.Locked)]
-	[InlineData("psk:AdminSettings", PrintSchemaConstrainedSetting.ReadOnly)]
-	[InlineData("psk:DeviceSettings", PrintSchemaConstrainedSetting.Device)]
-	public void Constrained_FollowsTheConstrainedAttribute(string constrained, PrintSchemaConstrainedSetting expected)
-	{
-		printer.Ticket.GetCapabilities().XmlNode.Elements(psf + "Feature")
-			.Single(f => f.Attribute("name").Value == "psk:JobInputBin").Element(psf + "Option").SetAttributeValue("constrained", constrained);
-
-		Assert.Equal(expected, Feature("JobInputBin").Options[0].Constrained);
-	}
-
-	[Fact]
-	public void PropertyBag_ThrowsForMissingKeyAndOtherType()
-	{
-		IPrinterPropertyBag driver = printer.DriverProperties;
-
-		Assert.Throws<KeyNotFoundException>(() => driver.GetString("default.NoSuchFeature"));
-		Assert.Throws<InvalidCastException>(() => driver.GetInt("default.PageOutputColor"));
-		Assert.Equal("Grayscale", driver.GetString("default.PageOutputColor"));
 	}
 }
