@@ -410,6 +410,13 @@ namespace PrinterExtensionDesktop
 
         public void InitJobStorageMode()
         {
+            PrintSchemaFeatureHelper featureJobStorage = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobStorage");
+            if (featureJobStorage != null)
+            {
+                // The same positions as the storage radio handlers use.
+                RadioButton[] modes = { rdoJobStorageOff, rdoJobStorageProof, rdoJobStoragePersonal, rdoJobQuickCopy, rdoStoredJob };
+                modes[featureJobStorage.Options.IndexOf(featureJobStorage.SelectedOption)].IsChecked = true;
+            }
         }
 
         private void disable_enable_JobStorageTab()

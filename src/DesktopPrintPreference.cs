@@ -133,6 +133,7 @@ namespace PrinterExtensionDesktop
 
             init_help();
             CreateLongStrings();
+            InitJobStorageMode();
 
             // Items first, selections after the shortcut lists exist: the selection handlers read them.
             var featureCombos = new[] {
@@ -147,10 +148,22 @@ namespace PrinterExtensionDesktop
                 if (feature != null)
                     // The custom size (last, so indexes stay aligned) has no size to preview.
                     foreach (IPrintSchemaOption option in feature.Options.Where(node => node.Name != "CustomMediaSize"))
-                        featureCombo.Item1.Items.Add(new ComboBoxItem() { Tag = option.Name, Content = option.DisplayName });
+                    {
+                        ComboBoxItem item = new ComboBoxItem() { Tag = option.Name, Content = option.DisplayName };
+                        // Options constrained by the device keep their place but cannot be picked.
+                        if (option.Constrained == PrintSchemaConstrainedSetting.Device)
+                        {
+                            item.Foreground = System.Windows.Media.Brushes.Gray;
+                            item.IsEnabled = false;
+                            item.Visibility = Visibility.Collapsed;
+                        }
+                        featureCombo.Item1.Items.Add(item);
+                    }
             }
             customSizeSupport();
             InitSettings();
+            // Only administrators may create shortcuts.
+            btnSettingsSaveAs.IsEnabled = IsUserAdministrator;
             AddPSPaperSizes(cboSCPageMediaSize);
             AddMediaTypes(cboSCPageMediaType);
             AddBordeless(cboSCBorderless);
@@ -172,6 +185,15 @@ namespace PrinterExtensionDesktop
             InitBinding();
             InitDuplex();
             checkMaxDPI();
+            PrintSchemaFeatureHelper checkFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBlackText");
+            if (checkFeature != null)
+                chkBlackText.IsChecked = checkFeature.Options[1].Selected;
+            checkFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentHPEasyColor");
+            if (checkFeature != null)
+                chkRLT.IsChecked = checkFeature.Options[1].Selected;
+            checkFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobPageOrder");
+            if (checkFeature != null)
+                chkReverse.IsChecked = checkFeature.SelectedOption.Name == "Reverse";
             InitPoster();
             InitlistSpecialPages();
             InitSpecialPageVariables();

@@ -92,7 +92,7 @@ namespace PrinterExtensionDesktop
 
 		private void txtSCPaperDim_MouseDown(object sender, MouseButtonEventArgs e)
 		{
-			IPrintSchemaPageMediaSizeOption opt = (IPrintSchemaPageMediaSizeOption)PageMediaSizeFeature.Options[cboSCPageMediaSize.SelectedIndex];
+			IPrintSchemaPageMediaSizeOption opt = (IPrintSchemaPageMediaSizeOption)PageMediaSizeFeature.Options[cboPageMediaSize.SelectedIndex];
 			if (txtSCPaperDim.Tag as string == GPDStrings.LoadString(false, "IDS_MM"))
 			{
 				
