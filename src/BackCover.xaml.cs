@@ -124,6 +124,7 @@ namespace PrinterExtensionDesktop
 					foreach (XElement xOption in lstOption)
 					{
 						XElement xDisplayName = xOption.Element(_owner.psf + "Property");
+						if (xDisplayName == null) continue;
 						if (bFillCombos && xDisplayName != null) cboBackCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xOption.Attribute("name").Value, xDisplayName.Value));
 						if (_backCoverMediaType == xOption.Attribute("name").Value) cboBackCoverMediaType.SelectedIndex = ictrlIndex;
 						ictrlIndex++;
@@ -138,7 +139,7 @@ namespace PrinterExtensionDesktop
 				}
 
 				// InputBin
-				List<XElement> lstOption1 = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("InputBin", _owner.hp)).Elements(_owner.psf + "Option").ToList();
+				List<XElement> lstOption1 = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("InputBin", _owner.hp))?.Elements(_owner.psf + "Option").ToList() ?? new List<XElement>();
 				int i = 0;
 				cboBackCoverInputBin.Items.Clear();
 				foreach (XElement xOption in lstOption1)
@@ -149,8 +150,8 @@ namespace PrinterExtensionDesktop
 
 						// An item is greyed and disabled when the JobInputBin option at the same
 						// position is ReadOnly. This relies on the capability options and the
-						// helper's options sharing order.
-						var constrain = _owner.PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin").Options[i].Constrained;
+						// helper's options sharing order; a bin with no such option stays enabled.
+						var constrain = _owner.PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin")?.Options.ElementAtOrDefault(i)?.Constrained;
 
 						Item.Tag = xOption.Attribute("name").Value;
 						XElement xDisplayName = xOption.Element(_owner.psf + "Property");

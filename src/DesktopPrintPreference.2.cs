@@ -169,7 +169,7 @@ namespace PrinterExtensionDesktop
         {
             int index = 0;
             //200001897 -   mechanism to avoid the selection of grey color for photo papers for setting from personalized print.
-            string str = ((System.Windows.Controls.ComboBoxItem)(cboSCPageMediaType.SelectedItem)).Content.ToString();
+            string str = ((System.Windows.Controls.ComboBoxItem)(cboSCPageMediaType.SelectedItem))?.Content.ToString();
             // For the two photo paper groups, the item at position 2 is greyed and disabled, and a
             // selection sitting on it moves to position 1. This depends on the option order in the
             // color list.
@@ -463,9 +463,8 @@ namespace PrinterExtensionDesktop
                     // Options[0].
                     if (((IPrintSchemaElement)BorderlessFeature.SelectedOption).Name != ((ComboBoxItem)(cboSCBorderless.Items[cboSCBorderless.SelectedIndex])).Tag.ToString())
                     {
-                        // The combo index is used directly as the feature option index, which
-                        // holds only while the shortcut list was not filtered.
-                        BorderlessFeature.SelectedOption = BorderlessFeature.Options[cboSCBorderless.SelectedIndex];
+                        // The shortcut list may be filtered, so the option is found by its name.
+                        BorderlessFeature.SelectedOption = BorderlessFeature.Options.Find(option => option.Name == ((ComboBoxItem)cboSCBorderless.SelectedItem).Tag.ToString());
                         JobTouchByUser.SelectedOption = JobTouchByUser.Options[1];
                     }
                 }
@@ -482,9 +481,9 @@ namespace PrinterExtensionDesktop
                 {
                     if (cboDocumentInputBin.SelectedIndex >= 0)
                     {
-                        // As with borderless, the preview feature and the touched flag change only
-                        // when the chosen Tag differs from the current option name, and the combo
-                        // index is used as the option index.
+                        // The preview feature and the touched flag change only when the chosen Tag
+                        // differs from the current option name, and the combo index is used as the
+                        // option index.
                         if (((IPrintSchemaElement)InputBinPreview.SelectedOption).Name != ((ComboBoxItem)(cboDocumentInputBin.Items[cboDocumentInputBin.SelectedIndex])).Tag.ToString() )
                         {
                             InputBinPreview.SelectedOption = InputBinPreview.Options[cboDocumentInputBin.SelectedIndex];

@@ -412,7 +412,7 @@ namespace PrinterExtensionDesktop
         private void cboPrintInGrayscale_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var result = 0;
-            string currentValue = ((ComboBoxItem)cboSCPageMediaType.SelectedItem).Content.ToString();
+            string currentValue = ((ComboBoxItem)cboSCPageMediaType.SelectedItem)?.Content.ToString();
             // With either photo paper type, the third colour option is greyed out in both combos.
             // A selection already on it is moved to index 1.
             if (string.Equals(sHPPhotoPapers, currentValue) || string.Equals(sOtherPhotoInkPapers, currentValue))

@@ -71,7 +71,6 @@ namespace PrinterExtensionDesktop
                     catch
                     {
                         //keep lastjob ticket and load UI from lastjob ticket
-                        return;
                     } 
                 }
             }
@@ -591,11 +590,9 @@ namespace PrinterExtensionDesktop
                         XElement capsFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == fullName);
                         if (capsFeature != null)
                         {
-                            // Contains, not equality, because the option name carries a namespace
-                            // prefix, e.g. "psk:ISOA4" contains "ISOA4". The first option whose
-                            // name contains the text wins, so a short default can match a longer
-                            // name listed earlier.
-                            XElement capsFeatureOption = capsFeature.Elements(psf + "Option").FirstOrDefault(node => node.Attribute("name").Value.Contains(defaultValue));
+                            // The option name carries a namespace prefix, so the part after it is
+                            // compared, e.g. "psk:ISOA4" matches "ISOA4".
+                            XElement capsFeatureOption = capsFeature.Elements(psf + "Option").FirstOrDefault(node => node.Attribute("name").Value.Split(':').Last() == defaultValue);
                             if (capsFeatureOption != null)
                             {
                                 // The caps Option element is added to the ticket; because it

@@ -437,8 +437,8 @@ namespace PrinterExtensionDesktop
 
         /// <summary>
         /// Uses the Shell to treat the CAB as a folder and copies every item out of it. It returns
-        /// false only when the destination is missing; it returns true even if the cabinet yields
-        /// no items.
+        /// false when the destination is missing or the cabinet cannot be opened; it returns true
+        /// even if the cabinet yields no items.
         /// </summary>
         private bool ExpandCabFile(string CabFile, string DestDir)
         {
@@ -460,6 +460,10 @@ namespace PrinterExtensionDesktop
 
             // Get CAB file       
             objQryCab = objShell.NameSpace(CabFile);
+            if (objQryCab == null)
+            {
+                return false;
+            }
 
             // Copy files
             foreach (Shell32.FolderItem item in objQryCab.Items())
@@ -588,6 +592,7 @@ namespace PrinterExtensionDesktop
             btnSettingsDelete.IsEnabled = false;
             btnSettingsReset.IsEnabled = false;
             btnSettingsSaveAs.IsEnabled = false;
+            listPrintingShortcuts.SelectionChanged -= new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
 
             saveShortcutBw.DoWork += new DoWorkEventHandler(saveShortcutBw_DoWork);
             saveShortcutBw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(saveShortcutBw_RunWorkerCompleted);
@@ -606,7 +611,7 @@ namespace PrinterExtensionDesktop
         /// <summary>
         /// Runs on the UI thread after the save. It closes the wait dialog, which ends the
         /// ShowDialog loop in SaveShortcut, detaches and disposes the worker, and puts back the
-        /// handler and controls turned off for the save.
+        /// handler and controls turned off for the save. A failed save is reported.
         /// </summary>
         private void saveShortcutBw_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
@@ -623,7 +628,7 @@ namespace PrinterExtensionDesktop
                 bw.Dispose();
             }
 
-            // Reattaches the selection handler the worker removed, so the selection changes made
+            // Reattaches the selection handler SaveShortcut removed, so the selection changes made
             // while saving do not reload settings.
             listPrintingShortcuts.SelectionChanged += new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
             listPrintingShortcuts.IsEnabled = true;
@@ -645,6 +650,8 @@ namespace PrinterExtensionDesktop
                 listPrintingShortcuts.SelectedIndex = 0;
                 btnSettingsDelete.IsEnabled = false;
             }
+            if (e.Error != null)
+                CustomMessageBox.Show(this, e.Error.Message, GPDStrings.LoadString(false, "IDS_PRINTING_SHORTCUTS"), MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
         }
 
         /// <summary>
@@ -654,8 +661,6 @@ namespace PrinterExtensionDesktop
         /// </summary>
         private void saveShortcutBw_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            listPrintingShortcuts.SelectionChanged -= new SelectionChangedEventHandler(listPrintingShortcuts_SelectionChanged);
-
             if (e.Argument != null)
             {
                 Runspace runspace = System.Management.Automation.Runspaces.RunspaceFactory.CreateRunspace();

@@ -126,15 +126,14 @@ namespace PrinterExtensionDesktop
                     ii = 0;
                     foreach (XElement xlOption in funcMedType2)
                     {
+                        if (xlOption.Element(owner.psf + "Property") == null) continue;
                         if (bFillCombos)
                         {
                             var xlDisplayName = xlOption.Element(owner.psf + "Property");
                             if (xlDisplayName != null)
                                 cboFrontCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xlOption.Attribute("name").Value, xlDisplayName.Value));
                         }
-                        // ii counts every option, even ones skipped for having no display
-                        // Property. So an option with no display name shifts every later index off
-                        // its list entry.
+                        // ii counts only the options listed, those with a display Property.
                         if (_frontCoverMediaType == xlOption.Attribute("name").Value)
                             cboFrontCoverMediaType.SelectedIndex = ii;
                         ii++;
@@ -151,9 +150,8 @@ namespace PrinterExtensionDesktop
                 }
 
 
-                // Unlike paper type, this lookup has no try block, so a missing InputBin
-                // sub-feature throws out of InitFrontCover.
-                var funcDocinput = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("InputBin", owner.hp)).Elements(owner.psf + "Option").ToList();
+                // A missing InputBin sub-feature leaves the paper source list empty.
+                var funcDocinput = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
                 ii = 0;
                 cboFrontCoverInputBin.Items.Clear();
                 foreach (XElement xlOption in funcDocinput)
@@ -162,9 +160,9 @@ namespace PrinterExtensionDesktop
                     {
                         ComboBoxItem i = new ComboBoxItem();
                         // Lock state is read from the job-level JobInputBin options by position.
-                        // The cover's tray options must line up one to one with that list, or
-                        // Options[ii] points at the wrong tray or runs past the end.
-                        PrintSchemaConstrainedSetting r = owner.PrintSchemaHelperSource.Features.Find(new Predicate<PrintSchemaFeatureHelper>(node => node.FeatureName == "JobInputBin")).Options[ii].Constrained;
+                        // The cover's tray options must line up one to one with that list; a
+                        // tray with no such option stays enabled.
+                        PrintSchemaConstrainedSetting? r = owner.PrintSchemaHelperSource.Features.Find(new Predicate<PrintSchemaFeatureHelper>(node => node.FeatureName == "JobInputBin"))?.Options.ElementAtOrDefault(ii)?.Constrained;
                         i.Tag = xlOption.Attribute("name").Value;
 
                         var xlDisplayName = xlOption.Element(owner.psf + "Property");

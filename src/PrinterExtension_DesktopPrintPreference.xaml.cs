@@ -667,7 +667,9 @@ namespace PrinterExtensionDesktop
 					string shortcutName = "";
 					for (int idx = 0; idx < cntShortcuts; idx++)
 					{
-						var el = XElement.Parse(DriverPropertyBag.GetString("Shortcut." + (idx + 1)));
+						XElement el;
+						try { el = XElement.Parse(DriverPropertyBag.GetString("Shortcut." + (idx + 1))); }
+						catch (Exception) { continue; }
 						shortcutName = el.Attribute("name").Value;
 						if ((shortcutName == "_Duplex" || shortcutName == "_FastEcono" || shortcutName == "_FastEco") &&
 							((manualDuplexFeature != null) | bShared) && duplexUnit != "Installed")
@@ -696,9 +698,9 @@ namespace PrinterExtensionDesktop
 			{
 				XElement tempPreset = elPreset;
 				var queryShortcutsUser = from elCustom in xlShortcutsUser.Elements("Shortcut") where (tempPreset != null && elCustom.Attribute("parent").Value == tempPreset.Attribute("name").Value) select elCustom;
-				elPreset.AddAfterSelf(queryShortcutsUser);
 				foreach (XElement es in queryShortcutsUser) //We set docked as true
 					es.SetAttributeValue("docked", "true");
+				elPreset.AddAfterSelf(queryShortcutsUser);
 			}
 			queryShortcutsCustom = from c in this.xlShortcuts.Elements("Shortcut") select c;
 
@@ -731,7 +733,8 @@ namespace PrinterExtensionDesktop
 			else
 				listPrintingShortcuts.SelectedIndex = 0;
 
-			visible_collapsed_shortcuts(((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag as XElement);
+			if (listPrintingShortcuts.SelectedItem != null)
+				visible_collapsed_shortcuts(((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag as XElement);
 			ListBoxItem lbi = listPrintingShortcuts.SelectedItem as ListBoxItem;
 			if (lbi != null)
 			{

@@ -136,6 +136,7 @@ namespace PrinterExtensionDesktop
                 List<XElement> optionList = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
                 foreach (XElement option in optionList)
                 {
+                    if (option.Element(owner.psf + "Property") == null) continue;
                     if (bFillCombos)
                     {
                         XElement prop = option.Element(owner.psf + "Property");
@@ -153,7 +154,7 @@ namespace PrinterExtensionDesktop
             catch { cboInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; lblInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; }
 
 
-            List<XElement> optionListSR = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp)).Elements(owner.psf + "Option").ToList();
+            List<XElement> optionListSR = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
             i = 0;
             // The source list is cleared before filling even when bFillCombos is false, so calling
             // with false leaves it empty.
@@ -165,9 +166,9 @@ namespace PrinterExtensionDesktop
                     ComboBoxItem li = new ComboBoxItem();
                     // The lock state is taken by position, so the i-th InputBin option in the
                     // capabilities must line up with the i-th JobInputBin option of the helper; a
-                    // shorter helper list throws.
-                    PrintSchemaConstrainedSetting isconstrained = owner.PrintSchemaHelperSource.Features
-                        .Find(node => node.FeatureName == "JobInputBin").Options[i].Constrained;
+                    // source with no such option stays enabled.
+                    PrintSchemaConstrainedSetting? isconstrained = owner.PrintSchemaHelperSource.Features
+                        .Find(node => node.FeatureName == "JobInputBin")?.Options.ElementAtOrDefault(i)?.Constrained;
 
                     li.Tag = option.Attribute("name").Value;
                     XElement prop = option.Element(owner.psf + "Property");

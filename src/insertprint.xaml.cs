@@ -71,9 +71,8 @@ namespace PrinterExtensionDesktop
             }
             else
             {
-                // This assumes an item is selected and is a ComboBoxItem; with no selection the
-                // cast gives null and the Tag access throws.
-                owner.InsertsPrintInputBin = (cboInsertPrintInputBin.SelectedItem as ComboBoxItem).Tag as string;
+                // With no bin selected, the stored bin is kept.
+                owner.InsertsPrintInputBin = (cboInsertPrintInputBin.SelectedItem as ComboBoxItem)?.Tag as string ?? InsertsInputBin;
                 // This assumes the media type combo holds at least one item, as it does once
                 // InitInsertPrint has filled it.
                 owner.InsertsPrintMediaType = ((DesktopPrintPreference.customComboItem)cboInsertPrintMediaType.Items[0]).name;
@@ -164,6 +163,7 @@ namespace PrinterExtensionDesktop
 
                 foreach (var mediaType in mediaTypes)
                 {
+                    if (mediaType.Element(owner.psf + "Property") == null) continue;
                     if (bFillCombos)
                     {
                         XElement propertyNode = mediaType.Element(owner.psf + "Property");
@@ -190,9 +190,8 @@ namespace PrinterExtensionDesktop
                 cboInsertPrintMediaType.Visibility = Visibility.Collapsed;
             }
 
-            // This lookup has no try/catch, unlike the media type one above; if the capabilities
-            // lack an InputBin sub-feature, Find returns null and the Elements call throws.
-            IList<XElement> inputbins = optionsList.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp)).Elements(owner.psf + "Option").ToList();
+            // If the capabilities lack an InputBin sub-feature, the bin list stays empty.
+            IList<XElement> inputbins = optionsList.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
             idx = 0;
 
             // The bin list is cleared every time, even when bFillCombos is false, which then
@@ -205,9 +204,9 @@ namespace PrinterExtensionDesktop
                     ComboBoxItem ci = new ComboBoxItem();
                     // The option at position idx in the JobInputBin helper is taken to match the
                     // idx-th InputBin option in the capabilities; the two lists must stay in the
-                    // same order and the helper list at least as long, or the wrong item is greyed
-                    // out or Options[idx] throws.
-                    PrintSchemaConstrainedSetting curOptionConstrainedSetting = owner.PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin").Options[idx].Constrained;
+                    // same order, or the wrong item is greyed out. A bin with no such option stays
+                    // enabled.
+                    PrintSchemaConstrainedSetting? curOptionConstrainedSetting = owner.PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin")?.Options.ElementAtOrDefault(idx)?.Constrained;
                     ci.Tag = inputbin.Attribute("name").Value;
                     XElement propertyNode = inputbin.Element(owner.psf + "Property");
                     if (propertyNode != null)
