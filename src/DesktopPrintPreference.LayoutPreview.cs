@@ -286,7 +286,7 @@ namespace PrinterExtensionDesktop
 
             if (cboJobPresentationDirection.SelectedItem == null) return row * cols + col + 1;
 
-            string selectString = ((IPrintSchemaElement)(IPrintSchemaOption)cboJobPresentationDirection.SelectedItem).Name;
+            string selectString = ((IPrintSchemaOption)cboJobPresentationDirection.SelectedItem).Name;
 
             // Each case turns a cell into a 1-based page number for the chosen reading order.
             // Examples use rows=2, cols=3.

@@ -87,7 +87,7 @@ namespace PrinterExtensionDesktop
             string InputBin = null;
             if (touched != null)
             {
-                if (((IPrintSchemaElement)touched.SelectedOption).Name == "Off")
+                if (touched.SelectedOption.Name == "Off")
                 {
                     var el = (MediaSizeComboBox.SelectedItem as ComboBoxItem).Tag;
                     // The per-size snap feature is named from the selected paper's Tag, for
@@ -99,7 +99,7 @@ namespace PrinterExtensionDesktop
                         PrintSchemaFeatureHelper JobSnappingSetting = PrintSchemaHelperSource.Features.Find((node) => node.FeatureName == MediaSizeSnapString);
                         if (JobSnappingSetting != null)
                         {
-                            NameOfJobSnapString = ((IPrintSchemaElement)JobSnappingSetting.SelectedOption).Name;
+                            NameOfJobSnapString = JobSnappingSetting.SelectedOption.Name;
                             if (NameOfJobSnapString != null)
                             {
                                 // The marker pairs read the snap option name as
@@ -227,9 +227,9 @@ namespace PrinterExtensionDesktop
             {
                 for (int i = 0; i < ShortcutSetting.Options.Count; i++)
                 {
-                    if (((IPrintSchemaElement)ShortcutSetting.Options[i]).Name == "PaperSize")
+                    if (ShortcutSetting.Options[i].Name == "PaperSize")
                     {
-                        string FullPaperName = ((IPrintSchemaDisplayableElement)ShortcutSetting.Options[i]).DisplayName;
+                        string FullPaperName = ShortcutSetting.Options[i].DisplayName;
                         // The shortcut's PaperSize option lists its allowed paper names in its
                         // display name, separated by ';', for example "ISOA4;NorthAmericaLetter".
                         FullPaperNameArray = FullPaperName.Split(';');
@@ -246,7 +246,7 @@ namespace PrinterExtensionDesktop
 
                 if (PageMediaSizeSetting.SelectedOption != null)
                 {
-                    currentPaperTag = getQName(((IPrintSchemaElement)PageMediaSizeSetting.SelectedOption).Name, ((IPrintSchemaElement)PageMediaSizeSetting.SelectedOption).XmlNamespace);
+                    currentPaperTag = getQName(PageMediaSizeSetting.SelectedOption.Name, PageMediaSizeSetting.SelectedOption.XmlNamespace);
                     // Only "ns0000:" and "psk:" prefixes are removed, so currentPaperTag can match
                     // the unprefixed option names used as item Tags below.
                     if (currentPaperTag != "")
@@ -277,7 +277,7 @@ namespace PrinterExtensionDesktop
                     {
                         ComboBoxItem cbi = new ComboBoxItem();
 
-                        cbi.Tag = ((IPrintSchemaElement)PageMediaSizeSetting.Options[g]).Name;
+                        cbi.Tag = PageMediaSizeSetting.Options[g].Name;
 
                         string ps2 = "";
 
@@ -320,7 +320,7 @@ namespace PrinterExtensionDesktop
                             bool Flag = false;
                             foreach (string EachPaperName in FullPaperNameArray)
                             {
-                                if (((IPrintSchemaElement)PageMediaSizeSetting.Options[g]).Name == EachPaperName)
+                                if (PageMediaSizeSetting.Options[g].Name == EachPaperName)
                                 {
                                     Flag = true;
                                     break;
@@ -504,9 +504,9 @@ namespace PrinterExtensionDesktop
             {
                 for (int i = 0; i < ShortcutSetting.Options.Count; i++)
                 {
-                    if (((IPrintSchemaElement)ShortcutSetting.Options[i]).Name == "Duplex")
+                    if (ShortcutSetting.Options[i].Name == "Duplex")
                     {
-                        string FullDuplexName = ((IPrintSchemaDisplayableElement)ShortcutSetting.Options[i]).DisplayName;
+                        string FullDuplexName = ShortcutSetting.Options[i].DisplayName;
                         // The shortcut's Duplex option lists string resource IDs separated by ';'.
                         // Each ID becomes one combo item in list order.
                         FullDuplexNameArray = FullDuplexName.Split(';');
@@ -575,7 +575,7 @@ namespace PrinterExtensionDesktop
                 string name = Option.Attribute("name").Value;
                 // The current option's display name is matched by substring against each item's
                 // text; the first item it contains is selected, otherwise index 0.
-                if (name.Contains(((IPrintSchemaElement)PrintDuplexFeature.SelectedOption).Name))
+                if (name.Contains(PrintDuplexFeature.SelectedOption.Name))
                 {
                     duplexText = Option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                     break;
@@ -611,7 +611,7 @@ namespace PrinterExtensionDesktop
                 int Currentvalue = 0;
                 XElement IthDuplexAllDocFeatureElement = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
                 List<XElement> xlDuplexAllDocOptions = IthDuplexAllDocFeatureElement.Elements(psf + "Option").ToList();
-                string currentLongName = getQName(((IPrintSchemaElement)PrintDuplexFeature.SelectedOption).Name, ((IPrintSchemaElement)PrintDuplexFeature.SelectedOption).XmlNamespace);
+                string currentLongName = getQName(PrintDuplexFeature.SelectedOption.Name, PrintDuplexFeature.SelectedOption.XmlNamespace);
 
                 cboPrintOnBothSides.Tag = GPDStrings.LoadString(false, "IDS_DUPLEX_AUTO");
                 cboPrintOnBothSides.Items.Clear();
@@ -621,7 +621,7 @@ namespace PrinterExtensionDesktop
 
                     // count pairs each capabilities option with the feature option at the same
                     // position, so both lists must keep the same order.
-                    cbi.Tag = ((IPrintSchemaElement)PrintDuplexFeature.Options[count]).Name;
+                    cbi.Tag = PrintDuplexFeature.Options[count].Name;
 
                     cbi.Content = Option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                     cbi.IsEnabled = true;

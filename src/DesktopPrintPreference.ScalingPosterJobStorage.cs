@@ -70,7 +70,7 @@ namespace PrinterExtensionDesktop
                         // The N-up Tag holds the display name, while the other combos hold the
                         // option Name. Code that reads cboDummyNup.Tag values must expect display
                         // text.
-                        cboItem.Tag = ((IPrintSchemaDisplayableElement)FeatureNUpOption.Options[i]).DisplayName;
+                        cboItem.Tag = FeatureNUpOption.Options[i].DisplayName;
                         // This assumes every option carries a DisplayName property. If it is
                         // missing, FirstOrDefault returns null and reading .Value throws.
                         cboItem.Content = el.Elements(psf + "Property")
@@ -107,7 +107,7 @@ namespace PrinterExtensionDesktop
             {
                 PageRangesOptions = xlPageRangesOptions.Elements(psf + "Option").ToList();
 
-                sPageRangesValue = getQName(((IPrintSchemaElement)FeaturePageRanges.SelectedOption).Name, ((IPrintSchemaElement)FeaturePageRanges.SelectedOption).XmlNamespace);
+                sPageRangesValue = getQName(FeaturePageRanges.SelectedOption.Name, FeaturePageRanges.SelectedOption.XmlNamespace);
 
 
                 strLabel = GPDStrings.LoadString(false, "IDS_PAGES_TO_PRINT");
@@ -121,7 +121,7 @@ namespace PrinterExtensionDesktop
                     foreach (XElement el in PageRangesOptions)
                     {
                         cboItem = new ComboBoxItem();
-                        cboItem.Tag = ((IPrintSchemaElement)FeaturePageRanges.Options[i1]).Name;
+                        cboItem.Tag = FeaturePageRanges.Options[i1].Name;
                         cboItem.Content = el.Elements(psf + "Property")
                             .FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         cboItem.IsEnabled = true;
@@ -161,7 +161,7 @@ namespace PrinterExtensionDesktop
             {
                 HPMaxOptions = xlHPMaxdpiOptions.Elements(psf + "Option").ToList();
 
-                sMaxdpiValue = getQName(((IPrintSchemaElement)FeatureHPMaxdpi.SelectedOption).Name, ((IPrintSchemaElement)FeatureHPMaxdpi.SelectedOption).XmlNamespace);
+                sMaxdpiValue = getQName(FeatureHPMaxdpi.SelectedOption.Name, FeatureHPMaxdpi.SelectedOption.XmlNamespace);
 
 
                 strLabel = GPDStrings.LoadString(true, "IDS_MAXDPI");
@@ -175,7 +175,7 @@ namespace PrinterExtensionDesktop
                     foreach (XElement el in HPMaxOptions)
                     {
                         cboItem = new ComboBoxItem();
-                        cboItem.Tag = ((IPrintSchemaElement)FeatureHPMaxdpi.Options[i2]).Name;
+                        cboItem.Tag = FeatureHPMaxdpi.Options[i2].Name;
                         cboItem.Content = el.Elements(psf + "Property")
                             .FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         cboItem.IsEnabled = true;
@@ -210,7 +210,7 @@ namespace PrinterExtensionDesktop
 
                 // Unlike the earlier blocks, this read runs even when the capabilities have no
                 // PageOutputQuality. That needs a non-null helper feature and a selected option.
-                string sQualityValue = getQName(((IPrintSchemaElement)FeaturePageOutputQuality.SelectedOption).Name, ((IPrintSchemaElement)FeaturePageOutputQuality.SelectedOption).XmlNamespace);
+                string sQualityValue = getQName(FeaturePageOutputQuality.SelectedOption.Name, FeaturePageOutputQuality.SelectedOption.XmlNamespace);
                 string strQualityLabel = GPDStrings.LoadString(true, "IDS_PRINT_QUALITY");
                 // Underscores are removed from the quality label, most likely access-key markers,
                 // before the colon is appended.
@@ -229,7 +229,7 @@ namespace PrinterExtensionDesktop
                     foreach (XElement el in PageOutputOptions)
                     {
                         cboItem = new ComboBoxItem();
-                        cboItem.Tag = ((IPrintSchemaElement)FeaturePageOutputQuality.Options[i3]).Name;
+                        cboItem.Tag = FeaturePageOutputQuality.Options[i3].Name;
                         cboItem.Content = el.Elements(psf + "Property")
                             .FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         cboItem.IsEnabled = true;
@@ -354,7 +354,7 @@ namespace PrinterExtensionDesktop
             {
                 IPrintSchemaFeature schemaCapsFeature = displayedPrintTicket.GetCapabilities().GetFeature("PagePoster");
 
-                groupPoster.Header = removeAmpersand(true, ((IPrintSchemaDisplayableElement)schemaCapsFeature).DisplayName);
+                groupPoster.Header = removeAmpersand(true, schemaCapsFeature.DisplayName);
 
                 PrintSchemaFeatureHelper schemaFeaturePosterHelper =
                     PrintSchemaHelperSource.Features.Find(

@@ -28,12 +28,12 @@ namespace PrinterExtensionDesktop
             // state are read from PageOutputColorFeature.Options at the same position, so both
             // lists must stay in the same order and the feature must have at least as many options
             // as xlColorOptions has elements.
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    PageOutputColorFeature = PrintSchemaHelperSource.Features.Find
+            PrintSchemaFeatureHelper PageOutputColorFeature = PrintSchemaHelperSource.Features.Find
                                                                                             (node => (node.FeatureName == "PageOutputColor"));
             string[] ShortcutsColor = null;
             string ShortcutGPDName = GetCurrentShortuctname();
 
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    ShortcutFeatures = PrintSchemaHelperSource.Features.Find
+            PrintSchemaFeatureHelper ShortcutFeatures = PrintSchemaHelperSource.Features.Find
                                                                                         (node => (node.FeatureName == ShortcutGPDName));
             if (ShortcutFeatures != null)
             {
@@ -42,9 +42,9 @@ namespace PrinterExtensionDesktop
                     // The shortcut feature packs its color choices into the DisplayName of the
                     // "ColorMode" option as a ';' separated list of option names, for example
                     // "Color;Grayscale".
-                    if (((IPrintSchemaElement)ShortcutFeatures.Options[i]).Name == "ColorMode")
+                    if (ShortcutFeatures.Options[i].Name == "ColorMode")
                     {
-                        var opt = ((IPrintSchemaDisplayableElement)ShortcutFeatures.Options[i]).DisplayName;
+                        var opt = ShortcutFeatures.Options[i].DisplayName;
                         ShortcutsColor = opt.Split(';');
                         break;
                     }
@@ -67,7 +67,7 @@ namespace PrinterExtensionDesktop
             if (PageOutputColorFeature != null)
             {
                 
-                string paperoutput = getQName(((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PageOutputColorFeature.SelectedOption).Name, ((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PageOutputColorFeature.SelectedOption).XmlNamespace);
+                string paperoutput = getQName(PageOutputColorFeature.SelectedOption.Name, PageOutputColorFeature.SelectedOption.XmlNamespace);
                 cboSCColor.Items.Clear();
                 foreach (XElement xmlnode in xlColorOptions)
                 {
@@ -85,7 +85,7 @@ namespace PrinterExtensionDesktop
 
                     var opt = PageOutputColorFeature.Options[j].Constrained;
 
-                    addcolornode.Tag = ((IPrintSchemaElement)PageOutputColorFeature.Options[j]).Name;
+                    addcolornode.Tag = PageOutputColorFeature.Options[j].Name;
                     addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
                     
                     // Locked options are greyed, disabled and collapsed rather than removed, so
@@ -111,7 +111,7 @@ namespace PrinterExtensionDesktop
                         bool found = false;
                         foreach (string sz in ShortcutsColor)
                         {
-                            if (((IPrintSchemaElement)PageOutputColorFeature.Options[j]).Name == sz)
+                            if (PageOutputColorFeature.Options[j].Name == sz)
                             {
                                 found = true;
                                 break;
@@ -209,11 +209,11 @@ namespace PrinterExtensionDesktop
             // xlBorderlessOptions and are paired by position with the PageBorderless options, so
             // both must have the same order and the feature needs at least as many options as
             // there are XML nodes.
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    PageOutputColorFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
+            PrintSchemaFeatureHelper PageOutputColorFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
             string[] ShortcutsGPD = null;
             string ShortcutGPDName = GetCurrentShortuctname();
 
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    ShortcutFeatures = PrintSchemaHelperSource.Features.Find
+            PrintSchemaFeatureHelper ShortcutFeatures = PrintSchemaHelperSource.Features.Find
                                                                                             (node => (node.FeatureName == ShortcutGPDName));
 
             if (cboSCBorderless.Items.Count > 0)
@@ -236,15 +236,15 @@ namespace PrinterExtensionDesktop
                         // The borderless choices are stored in the DisplayName of the
                         // "BorderlessPrint" option as ';' separated string resource IDs, and each
                         // ID is resolved through GPDStrings before comparing.
-                        if (((IPrintSchemaElement)ShortcutFeatures.Options[i]).Name == "BorderlessPrint")
+                        if (ShortcutFeatures.Options[i].Name == "BorderlessPrint")
                         {
-                            var opt = ((IPrintSchemaDisplayableElement)ShortcutFeatures.Options[i]).DisplayName;
+                            var opt = ShortcutFeatures.Options[i].DisplayName;
                             ShortcutsGPD = opt.Split(';');
                             break;
                         }
                     }
                 }
-                string paperoutput = getQName(((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PageOutputColorFeature.SelectedOption).Name, ((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PageOutputColorFeature.SelectedOption).XmlNamespace);
+                string paperoutput = getQName(PageOutputColorFeature.SelectedOption.Name, PageOutputColorFeature.SelectedOption.XmlNamespace);
                 cboSCBorderless.Items.Clear();
                 foreach (XElement xmlnode in xlBorderlessOptions)
                 {
@@ -252,7 +252,7 @@ namespace PrinterExtensionDesktop
 
                     var opt = PageOutputColorFeature.Options[j].Constrained;
 
-                    addcolornode.Tag = ((IPrintSchemaElement)PageOutputColorFeature.Options[j]).Name;
+                    addcolornode.Tag = PageOutputColorFeature.Options[j].Name;
                     addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
                     if (opt != PrintSchemaConstrainedSetting.Locked)
                     {
@@ -281,9 +281,9 @@ namespace PrinterExtensionDesktop
                             // that contains "Ingeschakeld". For any culture that does not start
                             // with "en", every option passes, so the filter has an effect only
                             // under English cultures.
-                            if (((IPrintSchemaDisplayableElement)PageOutputColorFeature.Options[j]).DisplayName.Contains(tag) ||     // We found the string
+                            if (PageOutputColorFeature.Options[j].DisplayName.Contains(tag) ||     // We found the string
                                 (culture.ToLower().StartsWith("nl") && 
-                                 ((IPrintSchemaDisplayableElement)PageOutputColorFeature.Options[j]).DisplayName.Contains("Ingeschakeld") && 
+                                 PageOutputColorFeature.Options[j].DisplayName.Contains("Ingeschakeld") && 
                                  tag == "Aan") ||             /* Dutch naming of the borderless option */
                                  !culture.ToLower().StartsWith("en")) /* Other than English, every option is accepted */
 
@@ -333,12 +333,12 @@ namespace PrinterExtensionDesktop
             // The media type list pairs xlPageMediaTypeOptions with PageMediaType options by
             // position. Unlike color and borderless, no option is locked or hidden here;
             // everything is enabled.
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    PaperTypeScKeyword = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
+            PrintSchemaFeatureHelper PaperTypeScKeyword = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
 
             string[] sPageMediaType = null;
             string ShortcutGPDName = GetCurrentShortuctname();
 
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    ShortcutFeatures = PrintSchemaHelperSource.Features.Find
+            PrintSchemaFeatureHelper ShortcutFeatures = PrintSchemaHelperSource.Features.Find
                                                                                         (node => (node.FeatureName == ShortcutGPDName));
             if (ShortcutFeatures != null)
             {
@@ -347,9 +347,9 @@ namespace PrinterExtensionDesktop
                     // The "MediaType" option of the shortcut feature holds ';' separated resource
                     // IDs. Each ID is resolved and compared for exact equality with the option's
                     // localized display name.
-                    if (((IPrintSchemaElement)ShortcutFeatures.Options[i]).Name == "MediaType")
+                    if (ShortcutFeatures.Options[i].Name == "MediaType")
                     {
-                        var opt = ((IPrintSchemaDisplayableElement)ShortcutFeatures.Options[i]).DisplayName;
+                        var opt = ShortcutFeatures.Options[i].DisplayName;
                         sPageMediaType = opt.Split(';');
                         break;
                     }
@@ -373,12 +373,12 @@ namespace PrinterExtensionDesktop
                 int i = 0;
                 int index = 0;
 
-                string papertype = getQName(((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PaperTypeScKeyword.SelectedOption).Name, ((IXVEVO.PrinterExtension.Types.IPrintSchemaElement)PaperTypeScKeyword.SelectedOption).XmlNamespace);
+                string papertype = getQName(PaperTypeScKeyword.SelectedOption.Name, PaperTypeScKeyword.SelectedOption.XmlNamespace);
                 foreach (XElement xmlnode in xlPageMediaTypeOptions)
                 {
                     ComboBoxItem addcolornode = new ComboBoxItem();
 
-                    addcolornode.Tag = ((IPrintSchemaElement)PaperTypeScKeyword.Options[i]).Name;
+                    addcolornode.Tag = PaperTypeScKeyword.Options[i].Name;
                     addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
                     
 
@@ -394,7 +394,7 @@ namespace PrinterExtensionDesktop
                             string s = GPDStrings.LoadString(true, s1);
 
                             string tag = s;
-                            if (((IPrintSchemaDisplayableElement)PaperTypeScKeyword.Options[i]).DisplayName == tag)
+                            if (PaperTypeScKeyword.Options[i].DisplayName == tag)
                             {
                                 found = true;
                                 break;
@@ -453,15 +453,15 @@ namespace PrinterExtensionDesktop
 
             if (cboSCBorderless.SelectedIndex >= 0)
             {
-                IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    BorderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
-                IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobTouchByUser = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
+                PrintSchemaFeatureHelper BorderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
+                PrintSchemaFeatureHelper JobTouchByUser = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
                 if (BorderlessFeature != null && JobTouchByUser != null)
                 {
                     // The feature is only written when the choice really changed, which avoids
                     // marking the job as touched on a no-op selection. Options[1] of
                     // JobTouchByUser is the value used for a user edit. The snap methods set
                     // Options[0].
-                    if (((IPrintSchemaElement)BorderlessFeature.SelectedOption).Name != ((ComboBoxItem)(cboSCBorderless.Items[cboSCBorderless.SelectedIndex])).Tag.ToString())
+                    if (BorderlessFeature.SelectedOption.Name != ((ComboBoxItem)(cboSCBorderless.Items[cboSCBorderless.SelectedIndex])).Tag.ToString())
                     {
                         // The shortcut list may be filtered, so the option is found by its name.
                         BorderlessFeature.SelectedOption = BorderlessFeature.Options.Find(option => option.Name == ((ComboBoxItem)cboSCBorderless.SelectedItem).Tag.ToString());
@@ -472,8 +472,8 @@ namespace PrinterExtensionDesktop
         }
         private void cboDocumentInputBin_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    InputBinPreview = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBinPrev");
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobTouchByUser = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
+            PrintSchemaFeatureHelper InputBinPreview = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBinPrev");
+            PrintSchemaFeatureHelper JobTouchByUser = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
 
             if (cboDocumentInputBin.SelectedIndex >= 0)
             {
@@ -484,7 +484,7 @@ namespace PrinterExtensionDesktop
                         // The preview feature and the touched flag change only when the chosen Tag
                         // differs from the current option name, and the combo index is used as the
                         // option index.
-                        if (((IPrintSchemaElement)InputBinPreview.SelectedOption).Name != ((ComboBoxItem)(cboDocumentInputBin.Items[cboDocumentInputBin.SelectedIndex])).Tag.ToString() )
+                        if (InputBinPreview.SelectedOption.Name != ((ComboBoxItem)(cboDocumentInputBin.Items[cboDocumentInputBin.SelectedIndex])).Tag.ToString() )
                         {
                             InputBinPreview.SelectedOption = InputBinPreview.Options[cboDocumentInputBin.SelectedIndex];
                             JobTouchByUser.SelectedOption = JobTouchByUser.Options[1];
@@ -705,20 +705,20 @@ namespace PrinterExtensionDesktop
             boundingBorder.RenderTransform = rt;
         }
 
-        bool IsInchSize(IXVEVO.PrinterExtension.Types.IPrintSchemaPageMediaSizeOption mediaSize)
+        bool IsInchSize(IPrintSchemaPageMediaSizeOption mediaSize)
         {
             if (mediaSize == null)
                 return false;
             else
-                return ((IPrintSchemaElement)mediaSize).Name.Contains("NorthAmerica");
+                return mediaSize.Name.Contains("NorthAmerica");
         }
 
-        bool IsEnvelopeSize(IXVEVO.PrinterExtension.Types.IPrintSchemaPageMediaSizeOption mediaSize)
+        bool IsEnvelopeSize(IPrintSchemaPageMediaSizeOption mediaSize)
         {
             if (mediaSize == null)
                 return false;
             else
-                return ((IPrintSchemaElement)mediaSize).Name.Contains("Envelope") || ((IPrintSchemaElement)mediaSize).Name.Contains("Postcard");
+                return mediaSize.Name.Contains("Envelope") || mediaSize.Name.Contains("Postcard");
         }
 
         bool IsPortraitLayout()
@@ -727,7 +727,7 @@ namespace PrinterExtensionDesktop
 
             // This needs a valid selection. A SelectedIndex of -1 would make the option lookup
             // throw.
-            IXVEVO.PrinterExtension.Types.IPrintSchemaPageMediaSizeOption mediaSize = (IXVEVO.PrinterExtension.Types.IPrintSchemaPageMediaSizeOption)(object)PageMediaSizeFeature.Options[cboPageMediaSize.SelectedIndex];
+            IPrintSchemaPageMediaSizeOption mediaSize = (IPrintSchemaPageMediaSizeOption)PageMediaSizeFeature.Options[cboPageMediaSize.SelectedIndex];
 
             if (rdoLandscape != null && rdoLandscape.IsChecked == true)
             {
@@ -792,10 +792,10 @@ namespace PrinterExtensionDesktop
 
         void MediaTypeSnapping(string sMediaSnapping)
         {            
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobTouchByUser  = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
+            PrintSchemaFeatureHelper JobTouchByUser  = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
 
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    PaperTypeScKeyword    = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobMediaTypePrev = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobMediaTypePrev");
+            PrintSchemaFeatureHelper PaperTypeScKeyword    = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
+            PrintSchemaFeatureHelper JobMediaTypePrev = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobMediaTypePrev");
 
             if (PaperTypeScKeyword != null && JobMediaTypePrev != null)
             {
@@ -829,9 +829,9 @@ namespace PrinterExtensionDesktop
         void InputBinSnap(string InputBinSnapping)
         {
            
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobTouchByUser  = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobInputBin     = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin");
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobInputBinPrev = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBinPrev");
+            PrintSchemaFeatureHelper JobTouchByUser  = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
+            PrintSchemaFeatureHelper JobInputBin     = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBin");
+            PrintSchemaFeatureHelper JobInputBinPrev = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobInputBinPrev");
 
             if (JobInputBin != null && JobInputBinPrev != null)
             {
@@ -864,10 +864,10 @@ namespace PrinterExtensionDesktop
 
         void BorderlessSnap(string BorderlessSnapping)
         {           
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobTouchByUser      = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");                     
+            PrintSchemaFeatureHelper JobTouchByUser      = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");                     
 
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    PageBorderless      = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
-            IXVEVO.PrinterExtension.Helpers.PrintSchemaFeatureHelper    JobBorderlessPrev   = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
+            PrintSchemaFeatureHelper PageBorderless      = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
+            PrintSchemaFeatureHelper JobBorderlessPrev   = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
 
             if (PageBorderless != null && JobBorderlessPrev != null)
             {
