@@ -119,9 +119,9 @@ namespace PrinterExtensionDesktop
 				// of failing the dialog.
 				try
 				{
-					List<XElement> lstOption = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("MediaType", _owner.hp)).Elements(_owner.psf + "Option").ToList();
+					List<XElement> lstMediaTypeOption = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("MediaType", _owner.hp)).Elements(_owner.psf + "Option").ToList();
 					int ictrlIndex = 0;
-					foreach (XElement xOption in lstOption)
+					foreach (XElement xOption in lstMediaTypeOption)
 					{
 						XElement xDisplayName = xOption.Element(_owner.psf + "Property");
 						if (xDisplayName == null) continue;
@@ -139,10 +139,10 @@ namespace PrinterExtensionDesktop
 				}
 
 				// InputBin
-				List<XElement> lstOption1 = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("InputBin", _owner.hp))?.Elements(_owner.psf + "Option").ToList() ?? new List<XElement>();
+				List<XElement> lstInputBinOption = lstFeature.Find(node => node.Attribute("name").Value == _owner.getQName("InputBin", _owner.hp))?.Elements(_owner.psf + "Option").ToList() ?? new List<XElement>();
 				int i = 0;
 				cboBackCoverInputBin.Items.Clear();
-				foreach (XElement xOption in lstOption1)
+				foreach (XElement xOption in lstInputBinOption)
 				{
 					if (bFillCombos)
 					{
@@ -190,9 +190,9 @@ namespace PrinterExtensionDesktop
 			if (dependencyObject != null && frameworkElement != null && e.Key == Key.F1)
 			{
 				string sName = dependencyObject.GetValue(FrameworkElement.NameProperty) as string;
-				Point TopRight = frameworkElement.TranslatePoint(new Point(0.0, 0.0), frameworkElement);
+				Point origin = frameworkElement.TranslatePoint(new Point(0.0, 0.0), frameworkElement);
 				// The popup is anchored at the element's origin in screen coordinates.
-				Point screenPoint = frameworkElement.PointToScreen(TopRight);
+				Point screenPoint = frameworkElement.PointToScreen(origin);
 				ShowPopupHtmlHelp(sName, (int)screenPoint.X, (int)screenPoint.Y);
 				// Marked handled so that F1 does not bubble to parent elements.
 				e.Handled = true;
@@ -207,8 +207,8 @@ namespace PrinterExtensionDesktop
 			if (dependencyObject != null && frameworkElement != null)
 			{
 				string sName = dependencyObject.GetValue(FrameworkElement.NameProperty) as string;
-				Point TopRight = frameworkElement.TranslatePoint(new Point(0.0, 0.0), frameworkElement);
-				Point screenPoint = frameworkElement.PointToScreen(TopRight);
+				Point origin = frameworkElement.TranslatePoint(new Point(0.0, 0.0), frameworkElement);
+				Point screenPoint = frameworkElement.PointToScreen(origin);
 				ShowPopupHtmlHelp(sName, (int)screenPoint.X, (int)screenPoint.Y);
 			}
 		}

@@ -26,8 +26,7 @@ namespace PrinterExtensionDesktop
         /// </summary>
         public void CollectSettings(bool bSaveTicket)
         {
-            PrintSchemaFeatureHelper f = null;
-            f = PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
+            PrintSchemaFeatureHelper f = PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
             {
                 return node.FeatureName == "PageOutputQuality";
             });
@@ -108,12 +107,11 @@ namespace PrinterExtensionDesktop
                 // The pages-per-sheet value is read from the selected NUp item when DocumentNUp
                 // exists and falls back to 1 otherwise. It is not used later in this method.
                 int nUpVal = 1;
-                PrintSchemaFeatureHelper n1 = null;
-                n1 = PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
+                PrintSchemaFeatureHelper nUpSetting = PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
                 {
                     return node.FeatureName == "DocumentNUp";
                 });
-                if (null == n1)
+                if (null == nUpSetting)
                 {
                     nUpVal = 1;
                 }
@@ -140,13 +138,13 @@ namespace PrinterExtensionDesktop
                     // When printing one-sided, the manual two-sided feature is also reset to its
                     // first option, so a manual-duplex choice is not left behind.
                     f.SelectedOption = f.Options[0];
-                    PrintSchemaFeatureHelper tmp =
+                    PrintSchemaFeatureHelper manualDuplexSetting =
                     PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
                     {
                         return node.FeatureName == "JobHPPrintOnBothSidesManually";
                     });
-                    if (tmp != null)
-                        tmp.SelectedOption = tmp.Options[0];
+                    if (manualDuplexSetting != null)
+                        manualDuplexSetting.SelectedOption = manualDuplexSetting.Options[0];
                 }
             }
 
@@ -170,7 +168,7 @@ namespace PrinterExtensionDesktop
 
             // This flag stays false whenever DocumentNUp is absent or the booklet combo holds no
             // ComboBoxItem. In that case the presentation direction comes from its own combo.
-            bool tblbooklet = false;
+            bool bookletMode = false;
             f = PrintSchemaHelperSource.Features.Find(delegate(PrintSchemaFeatureHelper node)
             {
                 return node.FeatureName == "DocumentNUp";
@@ -185,7 +183,7 @@ namespace PrinterExtensionDesktop
                     // The booklet flag is set only when the pages-per-sheet combo sits on its
                     // second entry. The presentation-direction step below reads this flag, so this
                     // block must run before that one.
-                    tblbooklet = (cboDocumentNUp.SelectedIndex == 1);
+                    bookletMode = (cboDocumentNUp.SelectedIndex == 1);
                 }
             }
 
@@ -204,7 +202,7 @@ namespace PrinterExtensionDesktop
             });
             if (f != null)
             {
-                if (tblbooklet)
+                if (bookletMode)
                 {
                     // In booklet mode the presentation direction follows the 2-up layout combo
                     // instead of the direction combo: its first entry maps to option 0 and any

@@ -293,7 +293,6 @@ namespace PrinterExtensionDesktop
         private void duplex_shortcuts_settings()
         {
             int nPagesPerSheet = 1;      
-            ComboBoxItem cboSel = null;
 
             if (cboDocumentNUp != null)
             {
@@ -306,7 +305,7 @@ namespace PrinterExtensionDesktop
                 }
             }
 
-            cboSel = cboPrintOnBothSides.SelectedItem as ComboBoxItem;
+            ComboBoxItem cboSel = cboPrintOnBothSides.SelectedItem as ComboBoxItem;
             if (cboSel != null)
             {
                 // Any tag other than the two two-sided ones is treated as one-sided.
@@ -507,14 +506,14 @@ namespace PrinterExtensionDesktop
 
         public void InitNUp()
         {
-            PrintSchemaFeatureHelper pshDocumentNUp = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentNUp");
-            if (pshDocumentNUp == null) return;
+            PrintSchemaFeatureHelper featHelper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentNUp");
+            if (featHelper == null) return;
 
             lblPagesPerSheet.Content = GPDStrings.LoadString(true, "IDS_PAGES_PER_SHEET_HK");
             // The combo is bound directly to the ticket options, so SelectedIndex is the option
             // index; index 0 is treated as one page per sheet, which disables borders and layout.
-            cboDocumentNUp.ItemsSource = pshDocumentNUp.Options;
-            cboDocumentNUp.SelectedItem = pshDocumentNUp.SelectedOption;
+            cboDocumentNUp.ItemsSource = featHelper.Options;
+            cboDocumentNUp.SelectedItem = featHelper.SelectedOption;
             InitInvisibleCombo();
             // The handler is attached after the initial selection, so loading the ticket value
             // does not run it.
@@ -541,14 +540,14 @@ namespace PrinterExtensionDesktop
 
             // The presentation-direction and borders features are optional; when one is missing,
             // setup stops there, leaving the later controls unfilled and without handlers.
-            pshDocumentNUp = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobPresentationDirection");
-            if (pshDocumentNUp == null) return;
+            featHelper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobPresentationDirection");
+            if (featHelper == null) return;
 
             txtNUpLayout.Content = GPDStrings.LoadString(true, "IDS_PAGESPERSHEET_LAYOUT");
             txtNUpLayout.Content += ":";
-            cboJobPresentationDirection.ItemsSource = pshDocumentNUp.Options;
+            cboJobPresentationDirection.ItemsSource = featHelper.Options;
             cboJobPresentationDirection.SelectionChanged += cboJobPresentationDirection_SelectionChanged;
-            cboJobPresentationDirection.SelectedItem = pshDocumentNUp.SelectedOption;
+            cboJobPresentationDirection.SelectedItem = featHelper.SelectedOption;
 
             cbo2UpLayout.Items.Add(GPDStrings.LoadString(false, "IDS_RIGHT_DOWN"));
             cbo2UpLayout.Items.Add(GPDStrings.LoadString(false, "IDS_LEFT_DOWN"));
@@ -558,13 +557,13 @@ namespace PrinterExtensionDesktop
             // gives 1.
             cbo2UpLayout.SelectedIndex = (cboJobPresentationDirection.SelectedIndex / 2) & 1;
 
-            pshDocumentNUp = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobNUpBorders");
-            if (pshDocumentNUp == null) return;
+            featHelper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobNUpBorders");
+            if (featHelper == null) return;
 
-            chkNUpBorders.Content = removeAmpersand(true, pshDocumentNUp.DisplayName);
+            chkNUpBorders.Content = removeAmpersand(true, featHelper.DisplayName);
             // Borders show as checked for any option except "Off"; handlers are attached after
             // this so the initial state is not written back.
-            chkNUpBorders.IsChecked = (pshDocumentNUp.SelectedOption.Name != "Off");
+            chkNUpBorders.IsChecked = (featHelper.SelectedOption.Name != "Off");
             chkNUpBorders.Checked += chkNUpBorders_Checked;
             chkNUpBorders.Unchecked += chkNUpBorders_Unchecked;
         }

@@ -236,11 +236,11 @@ namespace PrinterExtensionDesktop
                     int c = Grid.GetColumn(NUpGrid.Children[i]);
                     frameId = GetFrameNo(r, c, rows, cols);
 
-                    TextBlock temp = NUpGrid.Children[i] as TextBlock;
+                    TextBlock existingLabel = NUpGrid.Children[i] as TextBlock;
 
-                    if (temp != null)
+                    if (existingLabel != null)
                     {
-                        temp.Text = frameId.ToString();
+                        existingLabel.Text = frameId.ToString();
                     }
 
                     addNew = false;
@@ -286,11 +286,11 @@ namespace PrinterExtensionDesktop
 
             if (cboJobPresentationDirection.SelectedItem == null) return row * cols + col + 1;
 
-            string selectString = ((IPrintSchemaOption)cboJobPresentationDirection.SelectedItem).Name;
+            string directionName = ((IPrintSchemaOption)cboJobPresentationDirection.SelectedItem).Name;
 
             // Each case turns a cell into a 1-based page number for the chosen reading order.
             // Examples use rows=2, cols=3.
-            switch (selectString)
+            switch (directionName)
             {
                 case "RightBottom":
                     // Rows first, starting at the top left. Row 1, column 2 gives 1*3+2+1 = 6.
@@ -330,8 +330,6 @@ namespace PrinterExtensionDesktop
         /// </summary>
         private void adjustBookletGrid()
         {
-            double temp;
-
             // Portrait splits the booklet preview with a horizontal fold line and uses the Up and
             // Down labels. Landscape uses a vertical line with the Left and Right labels. The
             // unused set is always hidden.
@@ -339,7 +337,7 @@ namespace PrinterExtensionDesktop
             {
                 dashBookletHorizontal.X1 = 0;
                 dashBookletHorizontal.X2 = bookletGrid.Width;
-                dashBookletHorizontal.Y1 = dashBookletHorizontal.Y2 = temp = bookletGrid.Height / 2;
+                dashBookletHorizontal.Y1 = dashBookletHorizontal.Y2 = bookletGrid.Height / 2;
                 dashBookletHorizontal.Visibility = txtBookletUp.Visibility = txtBookletDown.Visibility = wmBookletUp.Visibility = wmBookletDown.Visibility = System.Windows.Visibility.Visible;
 
                 if ((cboBookletLayout != null) && (cboBookletLayout.SelectedItem != null))
@@ -365,7 +363,7 @@ namespace PrinterExtensionDesktop
             }
             else
             {
-                dashBookletVertical.X1 = dashBookletVertical.X2 = temp = bookletGrid.Width / 2;
+                dashBookletVertical.X1 = dashBookletVertical.X2 = bookletGrid.Width / 2;
                 dashBookletVertical.Y1 = 0;
                 dashBookletVertical.Y2 = bookletGrid.Height;
                 dashBookletVertical.Visibility = txtBookletLeft.Visibility = txtBookletRight.Visibility = wmBookletLeft.Visibility = wmBookletRight.Visibility = System.Windows.Visibility.Visible;
@@ -563,11 +561,10 @@ namespace PrinterExtensionDesktop
         private void cboDocumentNUp_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // Sync the changes to the Printing Shortcuts box
-            int index = 0;
             // Copies the choice to a helper combo so it can be compared with the shortcut's
             // entries.
             cboDummyNup.SelectedIndex = cboDocumentNUp.SelectedIndex;
-            index = CompareComboboxItems(cboSCDocumentNUp, cboDummyNup);
+            int index = CompareComboboxItems(cboSCDocumentNUp, cboDummyNup);
 
             // When the index equals the item count, no shortcut entry matched, and the shortcut
             // list falls back to its first entry.

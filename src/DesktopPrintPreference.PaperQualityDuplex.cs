@@ -76,7 +76,7 @@ namespace PrinterExtensionDesktop
         {
             // Snapping runs only while JobTouchByUser is "Off". Once it is set to another option,
             // a new paper size no longer overrides media type, tray, borderless or quality.
-            PrintSchemaFeatureHelper touched = PrintSchemaHelperSource.Features.Find((node) => node.FeatureName == "JobTouchByUser");
+            PrintSchemaFeatureHelper JobTouchByUserSetting = PrintSchemaHelperSource.Features.Find((node) => node.FeatureName == "JobTouchByUser");
 
             PrintSchemaFeatureHelper JobSnappingDataSetting = PrintSchemaHelperSource.Features.Find((node) => node.FeatureName == "JobSnappingData");
 
@@ -85,14 +85,13 @@ namespace PrinterExtensionDesktop
             string BorderlessMode = null;
             string PrintQualityMode = null;
             string InputBin = null;
-            if (touched != null)
+            if (JobTouchByUserSetting != null)
             {
-                if (touched.SelectedOption.Name == "Off")
+                if (JobTouchByUserSetting.SelectedOption.Name == "Off")
                 {
-                    var el = (MediaSizeComboBox.SelectedItem as ComboBoxItem).Tag;
                     // The per-size snap feature is named from the selected paper's Tag, for
                     // example Tag "ISOA4" gives feature "JobSnapp_ISOA4".
-                    string MediaSizeSnapString = "JobSnapp_" + el;
+                    string MediaSizeSnapString = "JobSnapp_" + (MediaSizeComboBox.SelectedItem as ComboBoxItem).Tag;
 
                     if (MediaSizeSnapString != null)
                     {
@@ -168,8 +167,7 @@ namespace PrinterExtensionDesktop
 
             txtSCPaperDim.Tag = txtPaperDim.Tag;
             txtSCPaperDim.Text = txtPaperDim.Text;
-            int result = 0;
-            result = CompareComboboxItems(cboSCPageMediaSize, cboPageMediaSize);
+            int result = CompareComboboxItems(cboSCPageMediaSize, cboPageMediaSize);
             // A result equal to the item count means the chosen size is not in the shortcut's
             // list, so the first shortcut is selected instead. An empty shortcut combo skips this
             // and gets index 0.
@@ -241,7 +239,7 @@ namespace PrinterExtensionDesktop
 
             if (PageMediaSizeSetting != null)
             {
-                int g = 0;
+                int optionIndex = 0;
                 lblSCMediaSize.Content = GPDStrings.LoadString(true, "IDS_PAGE_SIZE_COL_HK");
 
                 if (PageMediaSizeSetting.SelectedOption != null)
@@ -270,14 +268,14 @@ namespace PrinterExtensionDesktop
                 foreach (XElement Option in xlPageMediaSizeOptions)
                 {
 
-                    // CustomMediaSize is skipped, and g advances only for the options that are
+                    // CustomMediaSize is skipped, and optionIndex advances only for the options that are
                     // kept. The feature's Options list is therefore indexed as if it holds the
                     // same sizes, in the same order, without the custom entry.
                     if (Option.Attribute("name").Value != getQName("CustomMediaSize", psk))
                     {
                         ComboBoxItem cbi = new ComboBoxItem();
 
-                        cbi.Tag = PageMediaSizeSetting.Options[g].Name;
+                        cbi.Tag = PageMediaSizeSetting.Options[optionIndex].Name;
 
                         string ps2 = "";
 
@@ -313,22 +311,22 @@ namespace PrinterExtensionDesktop
                         cbi.IsEnabled = true;
 
                         // Without a shortcut paper list, every size is offered. With one, only the
-                        // sizes it names are added, but g still advances so that later indexes
+                        // sizes it names are added, but optionIndex still advances so that later indexes
                         // stay aligned.
                         if (FullPaperNameArray != null)
                         {
-                            bool Flag = false;
+                            bool isInShortcutList = false;
                             foreach (string EachPaperName in FullPaperNameArray)
                             {
-                                if (PageMediaSizeSetting.Options[g].Name == EachPaperName)
+                                if (PageMediaSizeSetting.Options[optionIndex].Name == EachPaperName)
                                 {
-                                    Flag = true;
+                                    isInShortcutList = true;
                                     break;
                                 }
 
                             }
 
-                            if (Flag)
+                            if (isInShortcutList)
                             {
                                 cboSCPageMediaSize.Items.Add(cbi);
                             }
@@ -338,7 +336,7 @@ namespace PrinterExtensionDesktop
                             cboSCPageMediaSize.Items.Add(cbi);
                         }
 
-                        g++;
+                        optionIndex++;
                     }
 
                 }
@@ -411,7 +409,6 @@ namespace PrinterExtensionDesktop
         }
         private void cboPrintInGrayscale_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var result = 0;
             string currentValue = ((ComboBoxItem)cboSCPageMediaType.SelectedItem)?.Content.ToString();
             // With either photo paper type, the third colour option is greyed out in both combos.
             // A selection already on it is moved to index 1.
@@ -436,7 +433,7 @@ namespace PrinterExtensionDesktop
             }
            // This keeps the shortcut colour combo in step. A result equal to the item count means
            // there is no match, and the first shortcut is then selected.
-           result = CompareComboboxItems(cboSCColor, cboPrintInGrayscale);
+           int result = CompareComboboxItems(cboSCColor, cboPrintInGrayscale);
 
            if (result == cboSCColor.Items.Count && cboSCColor.Items.Count != 0)
            {

@@ -292,7 +292,7 @@ namespace PrinterExtensionDesktop
                     PrintSchemaFeatureHelper featHelper = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobNUpBorders");
                     if (featHelper != null)
                     {
-                        string printerName = getQName(featHelper.Options[0].Name, featHelper.Options[0].XmlNamespace);
+                        string offOptionName = getQName(featHelper.Options[0].Name, featHelper.Options[0].XmlNamespace);
                         // Options[0] is treated as the "off" value; any other option counts as
                         // borders on.
                         if (selectName == getQName(featHelper.Options[0].Name, featHelper.Options[0].XmlNamespace))   //user set off value
@@ -485,7 +485,6 @@ namespace PrinterExtensionDesktop
         {
             //Load parameters setting
             List<XElement> lstParamInit = xlTicket.Elements(psf + "ParameterInit").ToList();
-            string svalue;
             bool succeed;
             // ToList snapshots the elements first, so Remove() on an item below only detaches it
             // from xlTicket and does not shift the indexes of this loop.

@@ -37,7 +37,7 @@ namespace PrinterExtensionDesktop
 
             // The helper feature is not null-checked. If the capabilities contain DocumentNUp but
             // the helpers do not, Options[i] throws.
-            PrintSchemaFeatureHelper FeatureNUpOption = PrintSchemaHelperSource.Features.Find(
+            PrintSchemaFeatureHelper FeatureNUp = PrintSchemaHelperSource.Features.Find(
                 delegate(PrintSchemaFeatureHelper node)
                 {
                     return node.FeatureName == "DocumentNUp";
@@ -70,7 +70,7 @@ namespace PrinterExtensionDesktop
                         // The N-up Tag holds the display name, while the other combos hold the
                         // option Name. Code that reads cboDummyNup.Tag values must expect display
                         // text.
-                        cboItem.Tag = FeatureNUpOption.Options[i].DisplayName;
+                        cboItem.Tag = FeatureNUp.Options[i].DisplayName;
                         // This assumes every option carries a DisplayName property. If it is
                         // missing, FirstOrDefault returns null and reading .Value throws.
                         cboItem.Content = el.Elements(psf + "Property")
@@ -348,9 +348,7 @@ namespace PrinterExtensionDesktop
         /// </summary>
         public void InitPoster()
         {
-            IPrintSchemaFeature schemaFeaturePoster;
-
-            if((schemaFeaturePoster = displayedPrintTicket.GetFeature("PagePoster")) != null )
+            if(displayedPrintTicket.GetFeature("PagePoster") != null )
             {
                 IPrintSchemaFeature schemaCapsFeature = displayedPrintTicket.GetCapabilities().GetFeature("PagePoster");
 
@@ -678,7 +676,7 @@ namespace PrinterExtensionDesktop
 
             int len;
 
-            string strIF = "";
+            string uiResourceFile = "";
 
             if (DriverPropertyBag != null)
             {
@@ -686,64 +684,64 @@ namespace PrinterExtensionDesktop
                 // defaults are kept.
                 try
                 {
-                    strIF = DriverPropertyBag.GetString("UIResource");
+                    uiResourceFile = DriverPropertyBag.GetString("UIResource");
                 }
                 catch
                 {
-                    strIF = "";
+                    uiResourceFile = "";
                 }
             }
 
-            if (strIF != "")
+            if (uiResourceFile != "")
             {
                 // A fresh 1024-character buffer is made for each id, and the same capacity is
                 // passed as the limit, so longer strings are cut off at that limit.
                 System.Text.StringBuilder str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 175, str, 1024);
+                len = LoadStringEx(uiResourceFile, 175, str, 1024);
                 if (len > 0)
                     IDS_JOBR_OFF_String = str.ToString();
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 176, str, 1024);
+                len = LoadStringEx(uiResourceFile, 176, str, 1024);
                 if (len > 0)
                     IDS_JOBR_PROOF_String = str.ToString();
 
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 7482, str, 1024);
+                len = LoadStringEx(uiResourceFile, 7482, str, 1024);
                 if (len > 0)
                     IDS_JOBSTORAGE_PERSOANL_PRIVATE_NONE_String = str.ToString();
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 7483, str, 1024);
+                len = LoadStringEx(uiResourceFile, 7483, str, 1024);
                 if (len > 0)
                     IDS_JOBSTORAGE_PERSOANL_PRIVATE_PIN_String = str.ToString();
 
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 7484, str, 1024);
+                len = LoadStringEx(uiResourceFile, 7484, str, 1024);
                 if (len > 0)
                     IDS_JOBSTORAGE_PERSOANL_PRIVATE_PASSWORD_String = str.ToString();
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 178, str, 1024);
+                len = LoadStringEx(uiResourceFile, 178, str, 1024);
                 if (len > 0)
                     IDS_JOBR_QUICK_COPY_String = str.ToString();
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 179, str, 1024);
+                len = LoadStringEx(uiResourceFile, 179, str, 1024);
                 if (len > 0)
                     IDS_JOBR_STORED_String = str.ToString();
 
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 7485, str, 1024);
+                len = LoadStringEx(uiResourceFile, 7485, str, 1024);
                 if (len > 0)
                     IDS_JOBSTORAGE_STORED_PRIVATE_PIN_String = str.ToString();
 
 
                 str = new System.Text.StringBuilder(1024);
-                len = LoadStringEx(strIF, 7486, str, 1024);
+                len = LoadStringEx(uiResourceFile, 7486, str, 1024);
                 if (len > 0)
                     IDS_JOBSTORAGE_STORED_PRIVATE_PASSWORD_String = str.ToString();
             }

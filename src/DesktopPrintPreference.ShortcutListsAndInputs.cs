@@ -44,8 +44,7 @@ namespace PrinterExtensionDesktop
                     // "Color;Grayscale".
                     if (ShortcutFeatures.Options[i].Name == "ColorMode")
                     {
-                        var opt = ShortcutFeatures.Options[i].DisplayName;
-                        ShortcutsColor = opt.Split(';');
+                        ShortcutsColor = ShortcutFeatures.Options[i].DisplayName.Split(';');
                         break;
                     }
                 }
@@ -83,7 +82,7 @@ namespace PrinterExtensionDesktop
 
                     ComboBoxItem addcolornode = new ComboBoxItem();
 
-                    var opt = PageOutputColorFeature.Options[j].Constrained;
+                    var constrained = PageOutputColorFeature.Options[j].Constrained;
 
                     addcolornode.Tag = PageOutputColorFeature.Options[j].Name;
                     addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
@@ -91,7 +90,7 @@ namespace PrinterExtensionDesktop
                     // Locked options are greyed, disabled and collapsed rather than removed, so
                     // item positions still follow option positions whenever no shortcut filter
                     // applies.
-                    if (opt != PrintSchemaConstrainedSetting.Locked)
+                    if (constrained != PrintSchemaConstrainedSetting.Locked)
                     {
                         addcolornode.IsEnabled = true;
                     }
@@ -167,7 +166,6 @@ namespace PrinterExtensionDesktop
 
         private void cboSCColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int index = 0;
             //200001897 -   mechanism to avoid the selection of grey color for photo papers for setting from personalized print.
             string str = ((System.Windows.Controls.ComboBoxItem)(cboSCPageMediaType.SelectedItem))?.Content.ToString();
             // For the two photo paper groups, the item at position 2 is greyed and disabled, and a
@@ -177,9 +175,9 @@ namespace PrinterExtensionDesktop
             {
                 if(cboSCColor.Items.Count > 2)
                 {
-                    var paperoutput = (ComboBoxItem)cboSCColor.Items[2];
-                    paperoutput.Foreground = System.Windows.Media.Brushes.Gray;
-                    paperoutput.IsEnabled = false;
+                    var colorItem = (ComboBoxItem)cboSCColor.Items[2];
+                    colorItem.Foreground = System.Windows.Media.Brushes.Gray;
+                    colorItem.IsEnabled = false;
                 }
                 if(cboSCColor.SelectedIndex == 2)
                 {
@@ -190,8 +188,7 @@ namespace PrinterExtensionDesktop
             // either list is empty, the raw index is copied across, and that may be -1.
             if (cboPrintInGrayscale.Items.Count > 0 && cboSCColor.Items.Count > 0)
             {
-                index = CompareComboboxItems(cboPrintInGrayscale, cboSCColor);
-                cboPrintInGrayscale.SelectedIndex = index;
+                cboPrintInGrayscale.SelectedIndex = CompareComboboxItems(cboPrintInGrayscale, cboSCColor);
             }
             else
             {
@@ -209,7 +206,7 @@ namespace PrinterExtensionDesktop
             // xlBorderlessOptions and are paired by position with the PageBorderless options, so
             // both must have the same order and the feature needs at least as many options as
             // there are XML nodes.
-            PrintSchemaFeatureHelper PageOutputColorFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
+            PrintSchemaFeatureHelper PageBorderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
             string[] ShortcutsGPD = null;
             string ShortcutGPDName = GetCurrentShortuctname();
 
@@ -227,7 +224,7 @@ namespace PrinterExtensionDesktop
 
             int j = 0;
             int index = 0;
-            if (PageOutputColorFeature != null)
+            if (PageBorderlessFeature != null)
             {
                 if (ShortcutFeatures != null)
                 {
@@ -238,31 +235,30 @@ namespace PrinterExtensionDesktop
                         // ID is resolved through GPDStrings before comparing.
                         if (ShortcutFeatures.Options[i].Name == "BorderlessPrint")
                         {
-                            var opt = ShortcutFeatures.Options[i].DisplayName;
-                            ShortcutsGPD = opt.Split(';');
+                            ShortcutsGPD = ShortcutFeatures.Options[i].DisplayName.Split(';');
                             break;
                         }
                     }
                 }
-                string paperoutput = getQName(PageOutputColorFeature.SelectedOption.Name, PageOutputColorFeature.SelectedOption.XmlNamespace);
+                string selectedBorderless = getQName(PageBorderlessFeature.SelectedOption.Name, PageBorderlessFeature.SelectedOption.XmlNamespace);
                 cboSCBorderless.Items.Clear();
                 foreach (XElement xmlnode in xlBorderlessOptions)
                 {
-                    ComboBoxItem addcolornode = new ComboBoxItem();
+                    ComboBoxItem borderlessItem = new ComboBoxItem();
 
-                    var opt = PageOutputColorFeature.Options[j].Constrained;
+                    var constrained = PageBorderlessFeature.Options[j].Constrained;
 
-                    addcolornode.Tag = PageOutputColorFeature.Options[j].Name;
-                    addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
-                    if (opt != PrintSchemaConstrainedSetting.Locked)
+                    borderlessItem.Tag = PageBorderlessFeature.Options[j].Name;
+                    borderlessItem.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
+                    if (constrained != PrintSchemaConstrainedSetting.Locked)
                     {
-                        addcolornode.IsEnabled = true;
+                        borderlessItem.IsEnabled = true;
                     }
                     else
                     {
-                        addcolornode.Foreground = System.Windows.Media.Brushes.Gray;
-                        addcolornode.IsEnabled = false;
-                        addcolornode.Visibility = Visibility.Collapsed;                    
+                        borderlessItem.Foreground = System.Windows.Media.Brushes.Gray;
+                        borderlessItem.IsEnabled = false;
+                        borderlessItem.Visibility = Visibility.Collapsed;                    
 
                     }
                     
@@ -271,9 +267,7 @@ namespace PrinterExtensionDesktop
                         bool found = false;
                         foreach (string sz in ShortcutsGPD)
                         {
-                            string s = GPDStrings.LoadString(true, sz);
-
-                            string tag = s;
+                            string tag = GPDStrings.LoadString(true, sz);
                             string culture = CultureInfo.CurrentCulture.IetfLanguageTag;
 
                             // The match is a substring test on the localized display name. For
@@ -281,9 +275,9 @@ namespace PrinterExtensionDesktop
                             // that contains "Ingeschakeld". For any culture that does not start
                             // with "en", every option passes, so the filter has an effect only
                             // under English cultures.
-                            if (PageOutputColorFeature.Options[j].DisplayName.Contains(tag) ||     // We found the string
+                            if (PageBorderlessFeature.Options[j].DisplayName.Contains(tag) ||     // We found the string
                                 (culture.ToLower().StartsWith("nl") && 
-                                 PageOutputColorFeature.Options[j].DisplayName.Contains("Ingeschakeld") && 
+                                 PageBorderlessFeature.Options[j].DisplayName.Contains("Ingeschakeld") && 
                                  tag == "Aan") ||             /* Dutch naming of the borderless option */
                                  !culture.ToLower().StartsWith("en")) /* Other than English, every option is accepted */
 
@@ -294,12 +288,12 @@ namespace PrinterExtensionDesktop
                         }
                         if (found)
                         {
-                            cboSCBorderless.Items.Add(addcolornode);
+                            cboSCBorderless.Items.Add(borderlessItem);
                         }
                     }
                     else
                     {
-                        cboSCBorderless.Items.Add(addcolornode);
+                        cboSCBorderless.Items.Add(borderlessItem);
                     }
 
                     j++;
@@ -311,7 +305,7 @@ namespace PrinterExtensionDesktop
                 {
                     for (int i = 0; i < cboSCBorderless.Items.Count; i++)
                     {
-                        if (paperoutput.Contains(((ComboBoxItem)cboSCBorderless.Items[i]).Tag.ToString()))
+                        if (selectedBorderless.Contains(((ComboBoxItem)cboSCBorderless.Items[i]).Tag.ToString()))
                         {
                             index = i;
                             break;
@@ -349,8 +343,7 @@ namespace PrinterExtensionDesktop
                     // localized display name.
                     if (ShortcutFeatures.Options[i].Name == "MediaType")
                     {
-                        var opt = ShortcutFeatures.Options[i].DisplayName;
-                        sPageMediaType = opt.Split(';');
+                        sPageMediaType = ShortcutFeatures.Options[i].DisplayName.Split(';');
                         break;
                     }
                 }
@@ -376,14 +369,14 @@ namespace PrinterExtensionDesktop
                 string papertype = getQName(PaperTypeScKeyword.SelectedOption.Name, PaperTypeScKeyword.SelectedOption.XmlNamespace);
                 foreach (XElement xmlnode in xlPageMediaTypeOptions)
                 {
-                    ComboBoxItem addcolornode = new ComboBoxItem();
+                    ComboBoxItem mediaTypeItem = new ComboBoxItem();
 
-                    addcolornode.Tag = PaperTypeScKeyword.Options[i].Name;
-                    addcolornode.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
+                    mediaTypeItem.Tag = PaperTypeScKeyword.Options[i].Name;
+                    mediaTypeItem.Content = xmlnode.Elements(psf + "Property").FirstOrDefault(node => (node.Attribute("name").Value == getQName("DisplayName", psk))).Value;
                     
 
                     
-                    addcolornode.IsEnabled = true;                   
+                    mediaTypeItem.IsEnabled = true;                   
                     
                     
                     if (sPageMediaType != null)
@@ -391,9 +384,7 @@ namespace PrinterExtensionDesktop
                         bool found = false;
                         foreach (string s1 in sPageMediaType)
                         {
-                            string s = GPDStrings.LoadString(true, s1);
-
-                            string tag = s;
+                            string tag = GPDStrings.LoadString(true, s1);
                             if (PaperTypeScKeyword.Options[i].DisplayName == tag)
                             {
                                 found = true;
@@ -402,12 +393,12 @@ namespace PrinterExtensionDesktop
                         }
                         if (found)
                         {
-                            cboSCPageMediaType.Items.Add(addcolornode);
+                            cboSCPageMediaType.Items.Add(mediaTypeItem);
                         }
                     }
                     else
                     {
-                        cboSCPageMediaType.Items.Add(addcolornode);
+                        cboSCPageMediaType.Items.Add(mediaTypeItem);
                     }
                     // i counts every XML node, including ones that were filtered out, so that it
                     // stays aligned with PaperTypeScKeyword.Options.
@@ -438,8 +429,7 @@ namespace PrinterExtensionDesktop
 
         private void cboBorderless_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int index = 0;
-            index = CompareComboboxItems(cboSCBorderless, cboBorderless);
+            int index = CompareComboboxItems(cboSCBorderless, cboBorderless);
             // CompareComboboxItems returning the item count is treated as "no match". When that
             // happens, the shortcut list goes back to its first entry instead of selecting a
             // borderless item. An empty shortcut list skips this branch and takes the returned
@@ -683,7 +673,7 @@ namespace PrinterExtensionDesktop
                 // rectangle at (1,1). Sizes under 2 would give a negative width, which Rect
                 // rejects.
                 rg.Rect = new Rect(1, 1, boundingGrid.ActualWidth - 2, boundingGrid.ActualHeight - 2);
-                (sender as Grid).Clip = rg;
+                boundingGrid.Clip = rg;
             }
         }
 
@@ -803,21 +793,19 @@ namespace PrinterExtensionDesktop
                 if (sMediaSnapping != null)
                 {
                     int nIndex = 0;
-                    int indexCombobox = 0;
                     // Every XML node whose name contains the snap text (compared
                     // case-insensitively) sets the option at that position, so the last match
                     // wins. The touched flag is reset to Options[0] even when nothing matched.
                     foreach (XElement xmlnode in xlPageMediaTypeOptions)
                     {
-                        string displayName = xmlnode.Attribute("name").Value;
+                        string nodeName = xmlnode.Attribute("name").Value;
 
-                        if (displayName.ToUpper().Contains(sMediaSnapping.ToUpper()))
+                        if (nodeName.ToUpper().Contains(sMediaSnapping.ToUpper()))
                         {
                             JobMediaTypePrev.SelectedOption = JobMediaTypePrev.Options[nIndex];
                             PaperTypeScKeyword.SelectedOption = PaperTypeScKeyword.Options[nIndex];
 
-                            indexCombobox = nIndex;
-                            cboPageMediaType.SelectedIndex = indexCombobox;
+                            cboPageMediaType.SelectedIndex = nIndex;
                         }
                         nIndex++;
                     }
@@ -839,21 +827,19 @@ namespace PrinterExtensionDesktop
                 if (InputBinSnapping != null)
                 {
                     int nIndex = 0;
-                    int indexCombobox = 0;
                     // The input bin snap matches case-sensitively. The last matching node decides
                     // the preview option, the job option and the combo selection, all by the same
                     // position.
                     foreach (XElement xmlnode in xlJobInputBinOptions)
                     {
-                        string displayName = xmlnode.Attribute("name").Value;
+                        string nodeName = xmlnode.Attribute("name").Value;
 
-                        if (displayName.Contains(InputBinSnapping))
+                        if (nodeName.Contains(InputBinSnapping))
                         {
                             JobInputBinPrev.SelectedOption = JobInputBinPrev.Options[nIndex];
                             JobInputBin.SelectedOption = JobInputBin.Options[nIndex];
 
-                            indexCombobox = nIndex;
-                            cboDocumentInputBin.SelectedIndex = indexCombobox;
+                            cboDocumentInputBin.SelectedIndex = nIndex;
                         }
                         nIndex++;
                     }
@@ -875,22 +861,20 @@ namespace PrinterExtensionDesktop
                 if (BorderlessSnapping != null)
                 {
                     int nIndex = 0;
-                    int indexCombobox = 0;
                     // The borderless snap matches case-sensitively and the last match wins.
                     // Setting cboBorderless.SelectedIndex raises cboBorderless_SelectionChanged,
                     // which can set JobTouchByUser to Options[1] before the reset to Options[0]
                     // that follows the loop.
                     foreach (XElement xmlnode in xlBorderlessOptions)
                     {
-                        string displayName = xmlnode.Attribute("name").Value;
+                        string nodeName = xmlnode.Attribute("name").Value;
 
-                        if (displayName.Contains(BorderlessSnapping))
+                        if (nodeName.Contains(BorderlessSnapping))
                         {
                             JobBorderlessPrev.SelectedOption = JobBorderlessPrev.Options[nIndex];
                             PageBorderless.SelectedOption = PageBorderless.Options[nIndex];
 
-                            indexCombobox = nIndex;
-                            cboBorderless.SelectedIndex  = indexCombobox;
+                            cboBorderless.SelectedIndex  = nIndex;
                         }
                         nIndex++;
                     }

@@ -305,15 +305,14 @@ namespace PrinterExtensionDesktop
                 // A custom shortcut takes its Feature rules from the Shortcut whose name equals
                 // its parent attribute. If no such shortcut exists, its own Feature elements are
                 // used. Custom shortcuts must have a parent attribute.
-                XElement xlShortcuts = xlShortcut;
+                XElement xlRulesShortcut = xlShortcut;
                 if (xlShortcut.Attribute("type").Value == "custom")
                 {
-                    IEnumerable<XElement> items1 = this.xlShortcuts.Elements("Shortcut");
-                    foreach (XElement item1 in items1)
+                    foreach (XElement item1 in this.xlShortcuts.Elements("Shortcut"))
                     {
                         if (xlShortcut.Attribute("parent").Value == item1.Attribute("name").Value)
                         {
-                            xlShortcuts = item1;
+                            xlRulesShortcut = item1;
                             break;
                         }
                     }
@@ -321,7 +320,7 @@ namespace PrinterExtensionDesktop
                 // Each Feature must have name, option and visibility attributes. The recognised
                 // visibility values are "False" (hide), "Disabled" (lock) and, for borderless,
                 // "True" (enable).
-                foreach (XElement item in xlShortcuts.Elements("Feature"))
+                foreach (XElement item in xlRulesShortcut.Elements("Feature"))
                 {
                     string name = item.Attribute("name").Value;
                     string option = item.Attribute("option").Value;
@@ -410,7 +409,6 @@ namespace PrinterExtensionDesktop
 
         private void cboPageMediaType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int nResult = 0;
             String sType = ((System.Windows.Controls.ComboBoxItem)(cboPageMediaType.SelectedItem)).Content.ToString();
          
             // Disable Grayscale printing when selecting Photo media
@@ -466,7 +464,7 @@ namespace PrinterExtensionDesktop
             // If the chosen media type has no match in a non-empty shortcut list, the result
             // equals Items.Count. In that case selection jumps to the first shortcut instead of
             // setting an out-of-range index.
-            nResult = CompareComboboxItems(cboSCPageMediaType, cboPageMediaType);
+            int nResult = CompareComboboxItems(cboSCPageMediaType, cboPageMediaType);
 
             if (nResult == cboSCPageMediaType.Items.Count && cboSCPageMediaType.Items.Count != 0)
             {
@@ -552,7 +550,7 @@ namespace PrinterExtensionDesktop
                 foreach (XElement xlOption in this.xlDcoumentNup)
                 {
                     ComboBoxItem optionsComboBox = new ComboBoxItem();
-                    PrintSchemaConstrainedSetting strConstrained = documentSNUp.Options[index].Constrained;
+                    PrintSchemaConstrainedSetting constrained = documentSNUp.Options[index].Constrained;
                     optionsComboBox.Tag = documentSNUp.Options[index].DisplayName;
 
                     // Each XML option needs a Property whose name is the qualified DisplayName.
@@ -560,7 +558,7 @@ namespace PrinterExtensionDesktop
                     optionsComboBox.Content = (from node in xlOption.Elements(psf + "Property") where (node.Attribute("name").Value == displayNameString) select node).FirstOrDefault().Value;
                     // Options constrained by the device are added greyed, disabled and collapsed,
                     // so they keep their place but cannot be picked.
-                    if (strConstrained != PrintSchemaConstrainedSetting.Device)
+                    if (constrained != PrintSchemaConstrainedSetting.Device)
                     {
                         optionsComboBox.IsEnabled = true;
                     }
@@ -577,8 +575,7 @@ namespace PrinterExtensionDesktop
                         bool bFound = false;
                         foreach (string sValidValue in arrValidValues)
                         {
-                            string tempString = GPDStrings.LoadString(true, sValidValue);
-                            String sValue = tempString;
+                            String sValue = GPDStrings.LoadString(true, sValidValue);
                             if (documentSNUp.Options[index].DisplayName == sValue)
                             {
                                 bFound = true;
@@ -669,16 +666,16 @@ namespace PrinterExtensionDesktop
             {
                 // The default is built from the option Name, not the DisplayName, through
                 // getQName.
-                String strDefaultDisplayName = getQName((qualityItemsName.SelectedOption).Name, qualityItemsName.SelectedOption.XmlNamespace);
+                String strDefaultQName = getQName((qualityItemsName.SelectedOption).Name, qualityItemsName.SelectedOption.XmlNamespace);
                 cboSCResolution.Items.Clear();
                 foreach (XElement xlOption in this.xlPrintQualityOptions)
                 {
                     ComboBoxItem optionsComboBox = new ComboBoxItem();
-                    PrintSchemaConstrainedSetting strConstrained = qualityItemsName.Options[index].Constrained;
+                    PrintSchemaConstrainedSetting constrained = qualityItemsName.Options[index].Constrained;
                     optionsComboBox.Tag = qualityItemsName.Options[index].Name;
 
                     optionsComboBox.Content = (from node in xlOption.Elements(psf + "Property") where (node.Attribute("name").Value == displayNameString) select node).FirstOrDefault().Value;
-                    if (strConstrained != PrintSchemaConstrainedSetting.Device)
+                    if (constrained != PrintSchemaConstrainedSetting.Device)
                     {
                         optionsComboBox.IsEnabled = true;
                     }
@@ -721,7 +718,7 @@ namespace PrinterExtensionDesktop
                         // Matching uses Contains on the qualified default name, so the first item
                         // whose Name appears anywhere in it is selected. Order matters when one
                         // option name is contained in another.
-                        if (strDefaultDisplayName.Contains(((ComboBoxItem)cboSCResolution.Items[j]).Tag.ToString()))
+                        if (strDefaultQName.Contains(((ComboBoxItem)cboSCResolution.Items[j]).Tag.ToString()))
                         {
                             comboIndex = j;
                             break;

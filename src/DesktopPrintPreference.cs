@@ -372,18 +372,17 @@ namespace PrinterExtensionDesktop
                         {
                             if (strValue.Contains("psk:CustomMediaSize"))
                             {
-                                var xeCmptMediaSize = element.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk));
-                                if (xeCmptMediaSize != null)
+                                var xeDisplayName = element.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk));
+                                if (xeDisplayName != null)
                                 {
-                                    var strVal = xeCmptMediaSize.Value;
+                                    var strVal = xeDisplayName.Value;
                                     #region CustomSizes
                                     if (!string.IsNullOrEmpty(strVal))
                                     {
                                         // Names made only of ordinary characters match and are
                                         // left alone; an empty name never reaches here.
                                         var regex = new System.Text.RegularExpressions.Regex(@"^[^""&'<>]+$");
-                                        var bntMatch = regex.IsMatch(strVal);
-                                        if (!bntMatch)
+                                        if (!regex.IsMatch(strVal))
                                         {
                                             var strCustXml = strVal;
                                             // The ampersand must be escaped first; done later it

@@ -400,12 +400,11 @@ namespace PrinterExtensionDesktop
             StringBuilder szPlugInUIClsid = new StringBuilder(1024);
             StringBuilder szPlugInUITypeLib = new StringBuilder(1024);
             StringBuilder szHelpFilename = new StringBuilder(1024);
-            bool helpexist= false;
 
             HtmlHelpFileName = "";
-            helpexist = DriverInfo(PrinterQueue.Name, szOEMDriverVer, szPlugInVer, szPlugInUIClsid, szPlugInUITypeLib);
+            bool gotDriverInfo = DriverInfo(PrinterQueue.Name, szOEMDriverVer, szPlugInVer, szPlugInUIClsid, szPlugInUITypeLib);
 
-            if (helpexist)
+            if (gotDriverInfo)
             {
                 string DestDir = GetTemporaryDirectory();
                 // Collapses a "\.\" segment in the reported path so Shell32 can open the cabinet
@@ -797,8 +796,7 @@ namespace PrinterExtensionDesktop
         /// </summary>
         private void cboResolution_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            int index=0;
-            index = CompareComboboxItems(cboSCResolution, cboResolution);
+            int index = CompareComboboxItems(cboSCResolution, cboResolution);
             if (index == cboSCResolution.Items.Count && cboSCResolution.Items.Count != 0)
             { listPrintingShortcuts.SelectedIndex = 0; }
             else
@@ -819,11 +817,9 @@ namespace PrinterExtensionDesktop
         /// </summary>
         private void cboSCResolution_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            int index = 0;
-
             if (cboResolution.Items.Count>0 && cboSCResolution.Items.Count >0 )
             {
-                index = CompareComboboxItems(cboResolution, cboSCResolution);
+                int index = CompareComboboxItems(cboResolution, cboSCResolution);
                 cboResolution.SelectedIndex = index;
             }
             else
@@ -925,7 +921,6 @@ namespace PrinterExtensionDesktop
         /// </summary>
         private void btnSettingsSaveAs_Click(object sender, RoutedEventArgs e)
         {
-            var customsettings = xlShortcuts.Elements("Shortcut").Where(node => node.Attribute("type").Value == "custom");
             int totalShortcuts = xlShortcuts.Elements("Shortcut").Count();
             // 20 shortcuts max
             if (totalShortcuts >= 20)
@@ -965,8 +960,7 @@ namespace PrinterExtensionDesktop
                         for (int i = 0; i < listPrintingShortcuts.Items.Count; i++)
                         {
                             System.Xml.Linq.XElement selXelement = ((System.Windows.Controls.ListBoxItem)listPrintingShortcuts.Items[i]).Tag as System.Xml.Linq.XElement;
-                            string nm = selXelement.Attribute("displayname").Value;
-                            if (nm == newSettingsName)
+                            if (selXelement.Attribute("displayname").Value == newSettingsName)
                             {
                                 index = i;
                                 break;

@@ -44,7 +44,7 @@ namespace PrinterExtensionDesktop
         private void btnFrontCoverOK_Click(object sender, RoutedEventArgs e)
         {
 
-            string sMediaSize = "ns0000";
+            string hpPrefix = "ns0000";
 
             // Only the cover option goes back through the print schema helper; the tray and paper
             // type go to the owner as plain option names.
@@ -55,7 +55,7 @@ namespace PrinterExtensionDesktop
             owner.FrontCoverMediaType = _frontCoverMediaType;
             // Both front and back cover media sizes are set to the page media size, so a cover
             // always prints on the same paper size as the document body.
-            owner.FrontCoverMediaSize = owner.BackCoverMediaSize = sMediaSize + ":UsePageMediaSize";
+            owner.FrontCoverMediaSize = owner.BackCoverMediaSize = hpPrefix + ":UsePageMediaSize";
             DialogResult = true;
             Close();
         }
@@ -122,9 +122,9 @@ namespace PrinterExtensionDesktop
                     // If the cover feature has no MediaType sub-feature, Find returns null and
                     // this throws. The catch hides the paper type row instead of failing the
                     // dialog.
-                    var funcMedType2 = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
+                    var mediaTypeOptions = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
                     ii = 0;
-                    foreach (XElement xlOption in funcMedType2)
+                    foreach (XElement xlOption in mediaTypeOptions)
                     {
                         if (xlOption.Element(owner.psf + "Property") == null) continue;
                         if (bFillCombos)
@@ -151,36 +151,36 @@ namespace PrinterExtensionDesktop
 
 
                 // A missing InputBin sub-feature leaves the paper source list empty.
-                var funcDocinput = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
+                var inputBinOptions = featuresDocumentCoverFront.Find(n => n.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
                 ii = 0;
                 cboFrontCoverInputBin.Items.Clear();
-                foreach (XElement xlOption in funcDocinput)
+                foreach (XElement xlOption in inputBinOptions)
                 {
                     if (bFillCombos)
                     {
-                        ComboBoxItem i = new ComboBoxItem();
+                        ComboBoxItem item = new ComboBoxItem();
                         // Lock state is read from the job-level JobInputBin options by position.
                         // The cover's tray options must line up one to one with that list; a
                         // tray with no such option stays enabled.
-                        PrintSchemaConstrainedSetting? r = owner.PrintSchemaHelperSource.Features.Find(new Predicate<PrintSchemaFeatureHelper>(node => node.FeatureName == "JobInputBin"))?.Options.ElementAtOrDefault(ii)?.Constrained;
-                        i.Tag = xlOption.Attribute("name").Value;
+                        PrintSchemaConstrainedSetting? constraint = owner.PrintSchemaHelperSource.Features.Find(new Predicate<PrintSchemaFeatureHelper>(node => node.FeatureName == "JobInputBin"))?.Options.ElementAtOrDefault(ii)?.Constrained;
+                        item.Tag = xlOption.Attribute("name").Value;
 
                         var xlDisplayName = xlOption.Element(owner.psf + "Property");
-                        if (xlDisplayName != null) i.Content = xlDisplayName.Value;
+                        if (xlDisplayName != null) item.Content = xlDisplayName.Value;
                         // Locked trays stay in the list but greyed and disabled, so indexes still
                         // match the capability options.
-                        if (r != PrintSchemaConstrainedSetting.Locked)
+                        if (constraint != PrintSchemaConstrainedSetting.Locked)
                         {
-                            i.Foreground = Brushes.Black;
-                            i.IsEnabled = true;
+                            item.Foreground = Brushes.Black;
+                            item.IsEnabled = true;
                         }
                         else
                         {
-                            i.Foreground = Brushes.Gray;
-                            i.IsEnabled = false;
+                            item.Foreground = Brushes.Gray;
+                            item.IsEnabled = false;
                         }
 
-                        cboFrontCoverInputBin.Items.Add(i);
+                        cboFrontCoverInputBin.Items.Add(item);
                     }
                     if (_frontCoverInputBin == xlOption.Attribute("name").Value) cboFrontCoverInputBin.SelectedIndex = ii;
 

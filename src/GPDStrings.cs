@@ -42,12 +42,12 @@ namespace PrinterExtensionDesktop
         {
             // Every child needs a name attribute, or Value throws on null.
             var jobStringsCluster = xlCaps.Elements().Where(node => node.Attribute("name").Value.Contains("JobStringsCluster")).ToList();
-            foreach (XElement funcstrcls in jobStringsCluster)
+            foreach (XElement cluster in jobStringsCluster)
             {
-                var funcOption = funcstrcls.Elements().Where(node => node.Name.LocalName == "Option").ToList();
-                foreach (XElement funcopt in funcOption)
+                var options = cluster.Elements().Where(node => node.Name.LocalName == "Option").ToList();
+                foreach (XElement option in options)
                 {
-                    names.Add(new GPDStringItem(funcopt.Attribute("name").Value, funcopt.Value));
+                    names.Add(new GPDStringItem(option.Attribute("name").Value, option.Value));
                 }
             }
         }
@@ -56,20 +56,20 @@ namespace PrinterExtensionDesktop
         {
             // Names match exactly and are case-sensitive. A missing string returns a visible
             // placeholder instead of null.
-            GPDStringItem str = names.Find(node => node.Name == strName);
-            if (str != null)
+            GPDStringItem item = names.Find(node => node.Name == strName);
+            if (item != null)
             {
 
                 if (!underline)//remove accelerator char
                 {
                     // "&File" becomes "File", and "&&" becomes "&".
-                    return Regex.Replace(str.DisplayName, @"&(.?)", "$1");
+                    return Regex.Replace(item.DisplayName, @"&(.?)", "$1");
                 }
                 else//replace accelerator char with underline char and patch && -> &
                 {
                     // WPF marks access keys with an underscore. "&File" becomes "_File". "&&"
                     // first becomes "_&", and then the next line turns it back into "&".
-                    var d = Regex.Replace(str.DisplayName, @"&(.?)", "_$1");
+                    var d = Regex.Replace(item.DisplayName, @"&(.?)", "_$1");
                     return Regex.Replace(d, @"_&", "&");
                 }
             }

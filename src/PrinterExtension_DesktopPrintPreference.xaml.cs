@@ -27,13 +27,13 @@ namespace PrinterExtensionDesktop
 		#region custom code
 		private int getOptionIndex(string featureName, string featureValue)
 		{
-			var querynumber = from c in this.xlCaps.Elements(this.psf + "Feature") where c.Attribute("name").Value == featureName select c;
+			var featureElements = from c in this.xlCaps.Elements(this.psf + "Feature") where c.Attribute("name").Value == featureName select c;
 			
-			if (querynumber != null)
+			if (featureElements != null)
 			{
 				if( (featureName == getQName("PagePoster", this.psk)) || (featureName == getQName("DocumentNUp", this.psk)))
 				{
-					foreach (XElement el in querynumber)
+					foreach (XElement el in featureElements)
 					{
 						 var queryoption = el.Elements(this.psf + "Option");
 					for (int i = 0; i < queryoption.Count(); i++)
@@ -50,7 +50,7 @@ namespace PrinterExtensionDesktop
 				}
 				else
               	{
-					foreach (XElement el in querynumber)
+					foreach (XElement el in featureElements)
 					{
 						var queryoption = el.Elements(this.psf + "Option");
 						for (int i = 0; i < queryoption.Count(); i++)
@@ -132,10 +132,9 @@ namespace PrinterExtensionDesktop
 
 		private void cboSCPageMediaSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			int idx = 0;
 			if (cboPageMediaSize.Items.Count > 0 && cboSCPageMediaSize.Items.Count > 0)
 			{                      
-				idx = CompareComboboxItems(cboPageMediaSize, cboSCPageMediaSize);
+				int idx = CompareComboboxItems(cboPageMediaSize, cboSCPageMediaSize);
 				cboPageMediaSize.SelectedIndex = idx;
 			}
 			else
@@ -147,10 +146,9 @@ namespace PrinterExtensionDesktop
 
 		private void cboSCBorderless_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			int index = 0;
 			if (cboBorderless.Items.Count > 0 && cboSCBorderless.Items.Count > 0)
 			{
-				index = CompareComboboxItems(cboBorderless, cboSCBorderless);
+				int index = CompareComboboxItems(cboBorderless, cboSCBorderless);
 
 				cboBorderless.SelectedIndex = index;
 			}
@@ -160,10 +158,9 @@ namespace PrinterExtensionDesktop
 
 		private void cboSCDocumentNUp_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			int idx = 0;
 			if (cboDocumentNUp.Items.Count > 0 && cboSCDocumentNUp.Items.Count > 0)
 			{
-				idx = CompareComboboxItems(cboDummyNup, cboSCDocumentNUp);
+				int idx = CompareComboboxItems(cboDummyNup, cboSCDocumentNUp);
 				cboDummyNup.SelectedIndex = idx;
 				cboDocumentNUp.SelectedIndex = idx;
 			}
@@ -175,7 +172,6 @@ namespace PrinterExtensionDesktop
 
 		private void cboSCPageMediaType_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			int idx = 0;
 			string SelectedMediaType = ((System.Windows.Controls.ComboBoxItem)cboSCPageMediaType.SelectedItem).Content.ToString();
 			if (string.Equals(sHPPhotoPapers, SelectedMediaType) || string.Equals(sOtherPhotoInkPapers, SelectedMediaType))
 			{
@@ -212,7 +208,7 @@ namespace PrinterExtensionDesktop
 
 			if (cboPageMediaType.Items.Count > 0 && cboSCPageMediaType.Items.Count > 0)
 			{
-					idx = CompareComboboxItems(cboPageMediaType, cboSCPageMediaType);
+					int idx = CompareComboboxItems(cboPageMediaType, cboSCPageMediaType);
 					cboPageMediaType.SelectedIndex = idx;
 			}
 			else
@@ -541,9 +537,7 @@ namespace PrinterExtensionDesktop
 				}
 				else
 				{
-					string desiredValue = null;
-
-					desiredValue = shortProp.Attribute("option").Value;
+					string desiredValue = shortProp.Attribute("option").Value;
 
 					if (shortName == "PageMediaSize")
 					{
@@ -696,8 +690,7 @@ namespace PrinterExtensionDesktop
 			var queryShortcutsCustom = from c in this.xlShortcuts.Elements("Shortcut") select c;
 			foreach (XElement elPreset in queryShortcutsCustom)
 			{
-				XElement tempPreset = elPreset;
-				var queryShortcutsUser = from elCustom in xlShortcutsUser.Elements("Shortcut") where (tempPreset != null && elCustom.Attribute("parent").Value == tempPreset.Attribute("name").Value) select elCustom;
+				var queryShortcutsUser = from elCustom in xlShortcutsUser.Elements("Shortcut") where (elPreset != null && elCustom.Attribute("parent").Value == elPreset.Attribute("name").Value) select elCustom;
 				foreach (XElement es in queryShortcutsUser) //We set docked as true
 					es.SetAttributeValue("docked", "true");
 				elPreset.AddAfterSelf(queryShortcutsUser);

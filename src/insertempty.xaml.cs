@@ -120,7 +120,7 @@ namespace PrinterExtensionDesktop
             // unattached.
             XElement parentfeatureBlankSheetException = owner.xlCaps.Elements(owner.psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == owner.getQName("DocumentBlankSheetException1", owner.hp));
             if (parentfeatureBlankSheetException == null) return;
-            List<XElement> featureOptionsBlankSheetException = parentfeatureBlankSheetException.Elements(owner.psf + "Feature").ToList();
+            List<XElement> subFeaturesBlankSheetException = parentfeatureBlankSheetException.Elements(owner.psf + "Feature").ToList();
 
             var childfeatureBlankSheetExceptionInTicket = availableConfigFeatures.Find(node => node.Attribute("name").Value == owner.getQName("DocumentBlankSheetException1", owner.hp));
             // Handlers are attached before the combos are filled, so setting SelectedIndex below
@@ -133,7 +133,7 @@ namespace PrinterExtensionDesktop
                 // Any failure while reading paper types, such as a missing MediaType child
                 // feature, hides only the paper type combo; the source list below has no such
                 // guard.
-                List<XElement> optionList = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
+                List<XElement> optionList = subFeaturesBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
                 foreach (XElement option in optionList)
                 {
                     if (option.Element(owner.psf + "Property") == null) continue;
@@ -154,7 +154,7 @@ namespace PrinterExtensionDesktop
             catch { cboInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; lblInsertEmptyMediaType.Visibility = System.Windows.Visibility.Hidden; }
 
 
-            List<XElement> optionListSR = featureOptionsBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
+            List<XElement> optionListSR = subFeaturesBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
             i = 0;
             // The source list is cleared before filling even when bFillCombos is false, so calling
             // with false leaves it empty.
@@ -195,8 +195,8 @@ namespace PrinterExtensionDesktop
             if (InsertsInputBin == "") cboInsertEmptyInputBin.SelectedIndex = 0;
 
             //set value from ticket parameters or set to empty
-            XElement orgNameTicket = owner.xlTicket.Elements(owner.psf + "ParameterInit").FirstOrDefault(node => node.Attribute("name").Value == owner.getQName("DocumentExceptionPages1", owner.hp));
-            if (orgNameTicket != null) edInsertEmptyPages.Text = orgNameTicket.Value.Trim();
+            XElement pagesParameter = owner.xlTicket.Elements(owner.psf + "ParameterInit").FirstOrDefault(node => node.Attribute("name").Value == owner.getQName("DocumentExceptionPages1", owner.hp));
+            if (pagesParameter != null) edInsertEmptyPages.Text = pagesParameter.Value.Trim();
             else edInsertEmptyPages.Text = "";
 
             // Input filtering and cleanup are attached only after the saved text is loaded, so

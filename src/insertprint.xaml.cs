@@ -57,7 +57,7 @@ namespace PrinterExtensionDesktop
         {
             // Both branches write the same fixed prefix and local names for size and usage, so
             // only the bin, type and page list depend on the user's input.
-            string insUsageSuffix = "ns0000";
+            string hpPrefix = "ns0000";
             // With a page list, the bin and type picked in this dialog are kept. With an empty
             // list, the bin still comes from the combo but the type falls back to the first listed
             // media type and the page list is cleared.
@@ -65,8 +65,8 @@ namespace PrinterExtensionDesktop
             {
                 owner.InsertsPrintInputBin = InsertsInputBin;
                 owner.InsertsPrintMediaType = InsertsMediaType;
-                owner.InsertsPrintMediaSize = insUsageSuffix + ":UsePageMediaSize";
-                owner.InsertsPrintExceptionUsage = insUsageSuffix + ":SpecifiedPages";
+                owner.InsertsPrintMediaSize = hpPrefix + ":UsePageMediaSize";
+                owner.InsertsPrintExceptionUsage = hpPrefix + ":SpecifiedPages";
                 owner.InsertPrintPagesList = edInsertPrintPages.Text.Trim();
             }
             else
@@ -76,8 +76,8 @@ namespace PrinterExtensionDesktop
                 // This assumes the media type combo holds at least one item, as it does once
                 // InitInsertPrint has filled it.
                 owner.InsertsPrintMediaType = ((DesktopPrintPreference.customComboItem)cboInsertPrintMediaType.Items[0]).name;
-                owner.InsertsPrintMediaSize = insUsageSuffix + ":UsePageMediaSize";
-                owner.InsertsPrintExceptionUsage = insUsageSuffix + ":SpecifiedPages";
+                owner.InsertsPrintMediaSize = hpPrefix + ":UsePageMediaSize";
+                owner.InsertsPrintExceptionUsage = hpPrefix + ":SpecifiedPages";
                 owner.InsertPrintPagesList = "";
             }
 
@@ -145,7 +145,7 @@ namespace PrinterExtensionDesktop
                 return;
             }
 
-            List<XElement> optionsList = feature.Elements(owner.psf + "Feature").ToList();
+            List<XElement> subFeatures = feature.Elements(owner.psf + "Feature").ToList();
             
             XElement exceptionMediaOptions = features.Find(node => node.Attribute("name").Value == owner.getQName("DocumentMediaException1", owner.hp));
             // Handlers are attached here, after the stored values are copied from the owner, so
@@ -159,7 +159,7 @@ namespace PrinterExtensionDesktop
                 // Any failure while finding or reading the MediaType options, such as a missing
                 // sub-feature or option name, is caught below and hides the media type row instead
                 // of failing the dialog.
-                IList<XElement> mediaTypes = optionsList.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
+                IList<XElement> mediaTypes = subFeatures.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
 
                 foreach (var mediaType in mediaTypes)
                 {
@@ -191,7 +191,7 @@ namespace PrinterExtensionDesktop
             }
 
             // If the capabilities lack an InputBin sub-feature, the bin list stays empty.
-            IList<XElement> inputbins = optionsList.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
+            IList<XElement> inputbins = subFeatures.Find(node => node.Attribute("name").Value == owner.getQName("InputBin", owner.hp))?.Elements(owner.psf + "Option").ToList() ?? new List<XElement>();
             idx = 0;
 
             // The bin list is cleared every time, even when bFillCombos is false, which then
@@ -449,9 +449,8 @@ namespace PrinterExtensionDesktop
             // shown as given. The two parts are joined with no separator.
             if (str1 != "" && (str1.Contains("IDS_") || str1.Contains("STR_"))) T1 = GPDStrings.LoadString(false, str1); else T1 = str1;
             if (str2 != "" && (str2.Contains("IDS_") || str2.Contains("STR_"))) T2 = GPDStrings.LoadString(false, str2); else T2 = str2;
-            object ctrl = this.FindName(labelFeatureName);
             TextBlock txtb;
-            txtb = ctrl as TextBlock;
+            txtb = this.FindName(labelFeatureName) as TextBlock;
             if (txtb != null) txtb.Text = T1 + T2;
             if (iconFeatureName != "" && iconName != "")
             {
