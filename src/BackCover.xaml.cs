@@ -125,7 +125,7 @@ namespace PrinterExtensionDesktop
 					{
 						XElement xDisplayName = xOption.Element(_owner.psf + "Property");
 						if (xDisplayName == null) continue;
-						if (bFillCombos && xDisplayName != null) cboBackCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xOption.Attribute("name").Value, xDisplayName.Value));
+						if (bFillCombos) cboBackCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xOption.Attribute("name").Value, xDisplayName.Value));
 						if (_backCoverMediaType == xOption.Attribute("name").Value) cboBackCoverMediaType.SelectedIndex = ictrlIndex;
 						ictrlIndex++;
 					}

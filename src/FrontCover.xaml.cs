@@ -126,12 +126,11 @@ namespace PrinterExtensionDesktop
                     ii = 0;
                     foreach (XElement xlOption in mediaTypeOptions)
                     {
-                        if (xlOption.Element(owner.psf + "Property") == null) continue;
+                        var xlDisplayName = xlOption.Element(owner.psf + "Property");
+                        if (xlDisplayName == null) continue;
                         if (bFillCombos)
                         {
-                            var xlDisplayName = xlOption.Element(owner.psf + "Property");
-                            if (xlDisplayName != null)
-                                cboFrontCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xlOption.Attribute("name").Value, xlDisplayName.Value));
+                            cboFrontCoverMediaType.Items.Add(new DesktopPrintPreference.customComboItem(xlOption.Attribute("name").Value, xlDisplayName.Value));
                         }
                         // ii counts only the options listed, those with a display Property.
                         if (_frontCoverMediaType == xlOption.Attribute("name").Value)

@@ -136,11 +136,11 @@ namespace PrinterExtensionDesktop
                 List<XElement> optionList = subFeaturesBlankSheetException.Find(node => node.Attribute("name").Value == owner.getQName("MediaType", owner.hp)).Elements(owner.psf + "Option").ToList();
                 foreach (XElement option in optionList)
                 {
-                    if (option.Element(owner.psf + "Property") == null) continue;
+                    XElement prop = option.Element(owner.psf + "Property");
+                    if (prop == null) continue;
                     if (bFillCombos)
                     {
-                        XElement prop = option.Element(owner.psf + "Property");
-                        if (prop != null) cboInsertEmptyMediaType.Items.Add(new DesktopPrintPreference.customComboItem(option.Attribute("name").Value, prop.Value));
+                        cboInsertEmptyMediaType.Items.Add(new DesktopPrintPreference.customComboItem(option.Attribute("name").Value, prop.Value));
                     }
                     // The saved value selects its matching item. Nothing is selected when it
                     // matches no option and is not empty.

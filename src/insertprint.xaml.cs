@@ -163,12 +163,11 @@ namespace PrinterExtensionDesktop
 
                 foreach (var mediaType in mediaTypes)
                 {
-                    if (mediaType.Element(owner.psf + "Property") == null) continue;
+                    XElement propertyNode = mediaType.Element(owner.psf + "Property");
+                    if (propertyNode == null) continue;
                     if (bFillCombos)
                     {
-                        XElement propertyNode = mediaType.Element(owner.psf + "Property");
-                        if (propertyNode != null)
-                            cboInsertPrintMediaType.Items.Add(new DesktopPrintPreference.customComboItem(mediaType.Attribute("name").Value, propertyNode.Value));
+                        cboInsertPrintMediaType.Items.Add(new DesktopPrintPreference.customComboItem(mediaType.Attribute("name").Value, propertyNode.Value));
                     }
 
                     // Selection is by option name, so the stored media type must use the same
